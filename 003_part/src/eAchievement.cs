@@ -1,0 +1,103 @@
+/// <summary>
+/// Every achievement: each name is its PlayerPrefs key (1 got, 2 viewed) and its text key (and
+/// name + "_DESC"); fifteen a level, three a jewel, the levels in track order.
+/// </summary>
+public enum eAchievement
+{
+	ACHIEVE_IO_01,
+	ACHIEVE_IO_02,
+	ACHIEVE_IO_03,
+	ACHIEVE_IO_04,
+	ACHIEVE_IO_05,
+	ACHIEVE_IO_06,
+	ACHIEVE_IO_07,
+	ACHIEVE_IO_08,
+	ACHIEVE_IO_09,
+	ACHIEVE_IO_10,
+	ACHIEVE_IO_11,
+	ACHIEVE_IO_12,
+	ACHIEVE_IO_13,
+	ACHIEVE_IO_14,
+	ACHIEVE_IO_15,
+	ACHIEVE_SEM_01,
+	ACHIEVE_SEM_02,
+	ACHIEVE_SEM_03,
+	ACHIEVE_SEM_04,
+	ACHIEVE_SEM_05,
+	ACHIEVE_SEM_06,
+	ACHIEVE_SEM_07,
+	ACHIEVE_SEM_08,
+	ACHIEVE_SEM_09,
+	ACHIEVE_SEM_10,
+	ACHIEVE_SEM_11,
+	ACHIEVE_SEM_12,
+	ACHIEVE_SEM_13,
+	ACHIEVE_SEM_14,
+	ACHIEVE_SEM_15,
+	ACHIEVE_POC_01,
+	ACHIEVE_POC_02,
+	ACHIEVE_POC_03,
+	ACHIEVE_POC_04,
+	ACHIEVE_POC_05,
+	ACHIEVE_POC_06,
+	ACHIEVE_POC_07,
+	ACHIEVE_POC_08,
+	ACHIEVE_POC_09,
+	ACHIEVE_POC_10,
+	ACHIEVE_POC_11,
+	ACHIEVE_POC_12,
+	ACHIEVE_POC_13,
+	ACHIEVE_POC_14,
+	ACHIEVE_POC_15,
+	ACHIEVE_POB_01,
+	ACHIEVE_POB_02,
+	ACHIEVE_POB_03,
+	ACHIEVE_POB_04,
+	ACHIEVE_POB_05,
+	ACHIEVE_POB_06,
+	ACHIEVE_POB_07,
+	ACHIEVE_POB_08,
+	ACHIEVE_POB_09,
+	ACHIEVE_POB_10,
+	ACHIEVE_POB_11,
+	ACHIEVE_POB_12,
+	ACHIEVE_POB_13,
+	ACHIEVE_POB_14,
+	ACHIEVE_POB_15,
+	ACHIEVE_T5_01,
+	ACHIEVE_T5_02,
+	ACHIEVE_T5_03,
+	ACHIEVE_T5_04,
+	ACHIEVE_T5_05,
+	ACHIEVE_T5_06,
+	ACHIEVE_T5_07,
+	ACHIEVE_T5_08,
+	ACHIEVE_T5_09,
+	ACHIEVE_T5_10,
+	ACHIEVE_T5_11,
+	ACHIEVE_T5_12,
+	ACHIEVE_T5_13,
+	ACHIEVE_T5_14,
+	ACHIEVE_T5_15
+};
+
+/// <summary>
+/// The achievement sets in track order (prefixes IO, SEM, POC, POB, T5), also the jewel colours.
+/// </summary>
+public enum eAchievementStories
+{
+	INDOOR_OUTDOOR_CHALL,
+	SEASONS_FAIRIES,
+	POC3,
+	POB2,
+	TRACK5
+};
+
+/// <summary>
+/// Frames of the achievement popup's tick sprite.
+/// </summary>
+public enum ePopupAchievementsAnims
+{
+	TICK_ON,
+	TICK_OFF
+};

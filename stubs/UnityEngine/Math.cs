@@ -1,0 +1,279 @@
+// Stand-in for Unity's maths types (Vector2, Vector3, Quaternion, Mathf, Color, Random, Rect,
+// Bounds, Ray): plain value types with the members the game calls.
+using System;
+
+namespace UnityEngine
+{
+	public struct Vector2
+	{
+		public float x, y;
+		public Vector2( float x, float y ) { this.x = x; this.y = y; }
+		public static Vector2 zero { get { return new Vector2( 0, 0 ); } }
+		public static Vector2 one { get { return new Vector2( 1, 1 ); } }
+		public float magnitude { get { return (float)Math.Sqrt( x * x + y * y ); } }
+		public float sqrMagnitude { get { return x * x + y * y; } }
+		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+		public static Vector2 Lerp( Vector2 a, Vector2 b, float t ) { t = Mathf.Clamp01( t ); return a + ( b - a ) * t; }
+		public static float Distance( Vector2 a, Vector2 b ) { return ( a - b ).magnitude; }
+		public static float Dot( Vector2 a, Vector2 b ) { return a.x * b.x + a.y * b.y; }
+		public static Vector2 operator +( Vector2 a, Vector2 b ) { return new Vector2( a.x + b.x, a.y + b.y ); }
+		public static Vector2 operator -( Vector2 a, Vector2 b ) { return new Vector2( a.x - b.x, a.y - b.y ); }
+		public static Vector2 operator -( Vector2 a ) { return new Vector2( -a.x, -a.y ); }
+		public static Vector2 operator *( Vector2 a, float d ) { return new Vector2( a.x * d, a.y * d ); }
+		public static Vector2 operator *( float d, Vector2 a ) { return new Vector2( a.x * d, a.y * d ); }
+		public static Vector2 operator /( Vector2 a, float d ) { return new Vector2( a.x / d, a.y / d ); }
+		public static bool operator ==( Vector2 a, Vector2 b ) { return ( a - b ).sqrMagnitude < 1e-10f; }
+		public static bool operator !=( Vector2 a, Vector2 b ) { return !( a == b ); }
+		public static implicit operator Vector3( Vector2 v ) { return new Vector3( v.x, v.y, 0 ); }
+		public static implicit operator Vector2( Vector3 v ) { return new Vector2( v.x, v.y ); }
+		public override bool Equals( object o ) { return o is Vector2 && this == (Vector2)o; }
+		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2; }
+		public override string ToString() { return string.Format( "({0:F1}, {1:F1})", x, y ); }
+	}
+
+	public struct Vector3
+	{
+		public float x, y, z;
+		public Vector3( float x, float y, float z ) { this.x = x; this.y = y; this.z = z; }
+		public Vector3( float x, float y ) { this.x = x; this.y = y; z = 0; }
+		public float this[ int i ]
+		{
+			get { return i == 0 ? x : i == 1 ? y : z; }
+			set { if( i == 0 ) x = value; else if( i == 1 ) y = value; else z = value; }
+		}
+		public static Vector3 zero { get { return new Vector3( 0, 0, 0 ); } }
+		public static Vector3 one { get { return new Vector3( 1, 1, 1 ); } }
+		public static Vector3 up { get { return new Vector3( 0, 1, 0 ); } }
+		public static Vector3 down { get { return new Vector3( 0, -1, 0 ); } }
+		public static Vector3 right { get { return new Vector3( 1, 0, 0 ); } }
+		public static Vector3 left { get { return new Vector3( -1, 0, 0 ); } }
+		public static Vector3 forward { get { return new Vector3( 0, 0, 1 ); } }
+		public static Vector3 back { get { return new Vector3( 0, 0, -1 ); } }
+		public float magnitude { get { return (float)Math.Sqrt( x * x + y * y + z * z ); } }
+		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+		public Vector3 normalized { get { return Normalize( this ); } }
+		public void Normalize() { this = Normalize( this ); }
+		public void Set( float nx, float ny, float nz ) { x = nx; y = ny; z = nz; }
+		public static Vector3 Normalize( Vector3 v ) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
+		public static float Dot( Vector3 a, Vector3 b ) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+		public static Vector3 Cross( Vector3 a, Vector3 b ) { return new Vector3( a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x ); }
+		public static float Distance( Vector3 a, Vector3 b ) { return ( a - b ).magnitude; }
+		public static Vector3 Lerp( Vector3 a, Vector3 b, float t ) { t = Mathf.Clamp01( t ); return a + ( b - a ) * t; }
+		public static Vector3 Scale( Vector3 a, Vector3 b ) { return new Vector3( a.x * b.x, a.y * b.y, a.z * b.z ); }
+		public static Vector3 Project( Vector3 v, Vector3 n ) { float d = Dot( n, n ); return d < 1e-10f ? zero : n * ( Dot( v, n ) / d ); }
+		public static float Angle( Vector3 a, Vector3 b ) { return Mathf.Acos( Mathf.Clamp( Dot( a.normalized, b.normalized ), -1, 1 ) ) * Mathf.Rad2Deg; }
+		public static Vector3 MoveTowards( Vector3 a, Vector3 b, float d ) { Vector3 v = b - a; float m = v.magnitude; return m <= d || m == 0 ? b : a + v / m * d; }
+		public static Vector3 Min( Vector3 a, Vector3 b ) { return new Vector3( Math.Min( a.x, b.x ), Math.Min( a.y, b.y ), Math.Min( a.z, b.z ) ); }
+		public static Vector3 Max( Vector3 a, Vector3 b ) { return new Vector3( Math.Max( a.x, b.x ), Math.Max( a.y, b.y ), Math.Max( a.z, b.z ) ); }
+		public static Vector3 operator +( Vector3 a, Vector3 b ) { return new Vector3( a.x + b.x, a.y + b.y, a.z + b.z ); }
+		public static Vector3 operator -( Vector3 a, Vector3 b ) { return new Vector3( a.x - b.x, a.y - b.y, a.z - b.z ); }
+		public static Vector3 operator -( Vector3 a ) { return new Vector3( -a.x, -a.y, -a.z ); }
+		public static Vector3 operator *( Vector3 a, float d ) { return new Vector3( a.x * d, a.y * d, a.z * d ); }
+		public static Vector3 operator *( float d, Vector3 a ) { return new Vector3( a.x * d, a.y * d, a.z * d ); }
+		public static Vector3 operator /( Vector3 a, float d ) { return new Vector3( a.x / d, a.y / d, a.z / d ); }
+		public static bool operator ==( Vector3 a, Vector3 b ) { return ( a - b ).sqrMagnitude < 1e-10f; }
+		public static bool operator !=( Vector3 a, Vector3 b ) { return !( a == b ); }
+		public override bool Equals( object o ) { return o is Vector3 && this == (Vector3)o; }
+		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
+		public override string ToString() { return string.Format( "({0:F1}, {1:F1}, {2:F1})", x, y, z ); }
+	}
+
+	public struct Quaternion
+	{
+		public float x, y, z, w;
+		public Quaternion( float x, float y, float z, float w ) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static Quaternion identity { get { return new Quaternion( 0, 0, 0, 1 ); } }
+
+		/// <summary>Unity's order: z, then x, then y, in degrees.</summary>
+		public static Quaternion Euler( float ex, float ey, float ez )
+		{
+			return AngleAxis( ey, Vector3.up ) * AngleAxis( ex, Vector3.right ) * AngleAxis( ez, Vector3.forward );
+		}
+		public static Quaternion Euler( Vector3 e ) { return Euler( e.x, e.y, e.z ); }
+		public static Quaternion AngleAxis( float angle, Vector3 axis )
+		{
+			axis = axis.normalized;
+			float h = angle * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin( h );
+			return new Quaternion( axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos( h ) );
+		}
+		public Vector3 eulerAngles
+		{
+			get
+			{
+				Vector3 f = this * Vector3.forward, u = this * Vector3.up;
+				float ex = Mathf.Asin( Mathf.Clamp( -f.y, -1, 1 ) ) * Mathf.Rad2Deg;
+				float ey = Mathf.Atan2( f.x, f.z ) * Mathf.Rad2Deg;
+				Quaternion noRoll = Euler( ex, ey, 0 );
+				Vector3 u0 = noRoll * Vector3.up, r0 = noRoll * Vector3.right;
+				float ez = Mathf.Atan2( -Vector3.Dot( u, r0 ), Vector3.Dot( u, u0 ) ) * Mathf.Rad2Deg;
+				return new Vector3( Mathf.Repeat( ex, 360 ), Mathf.Repeat( ey, 360 ), Mathf.Repeat( ez, 360 ) );
+			}
+			set { this = Euler( value ); }
+		}
+		public static Quaternion Inverse( Quaternion q ) { return new Quaternion( -q.x, -q.y, -q.z, q.w ); }
+		public static Quaternion LookRotation( Vector3 forward ) { return LookRotation( forward, Vector3.up ); }
+		public static Quaternion LookRotation( Vector3 forward, Vector3 up )
+		{
+			if( forward.sqrMagnitude < 1e-10f ) return identity;
+			forward = forward.normalized;
+			float yaw = Mathf.Atan2( forward.x, forward.z ) * Mathf.Rad2Deg;
+			float pitch = -Mathf.Asin( Mathf.Clamp( forward.y, -1, 1 ) ) * Mathf.Rad2Deg;
+			return Euler( pitch, yaw, 0 );
+		}
+		public static float Dot( Quaternion a, Quaternion b ) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+		public static float Angle( Quaternion a, Quaternion b ) { return Mathf.Acos( Math.Min( Math.Abs( Dot( a, b ) ), 1f ) ) * 2f * Mathf.Rad2Deg; }
+		public static Quaternion Slerp( Quaternion a, Quaternion b, float t )
+		{
+			t = Mathf.Clamp01( t );
+			float d = Dot( a, b );
+			if( d < 0 ) { b = new Quaternion( -b.x, -b.y, -b.z, -b.w ); d = -d; }
+			float wa = 1 - t, wb = t;
+			if( d < 0.9995f )
+			{
+				float th = (float)Math.Acos( d ), s = (float)Math.Sin( th );
+				wa = (float)Math.Sin( ( 1 - t ) * th ) / s; wb = (float)Math.Sin( t * th ) / s;
+			}
+			Quaternion r = new Quaternion( a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb );
+			float m = (float)Math.Sqrt( Dot( r, r ) );
+			return new Quaternion( r.x / m, r.y / m, r.z / m, r.w / m );
+		}
+		public static Quaternion Lerp( Quaternion a, Quaternion b, float t ) { return Slerp( a, b, t ); }
+		public static Quaternion RotateTowards( Quaternion a, Quaternion b, float maxDegrees )
+		{
+			float angle = Angle( a, b );
+			return angle <= maxDegrees || angle == 0 ? b : Slerp( a, b, maxDegrees / angle );
+		}
+		public static Quaternion operator *( Quaternion a, Quaternion b )
+		{
+			return new Quaternion(
+				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z );
+		}
+		public static Vector3 operator *( Quaternion q, Vector3 v )
+		{
+			Vector3 u = new Vector3( q.x, q.y, q.z );
+			Vector3 t = 2f * Vector3.Cross( u, v );
+			return v + q.w * t + Vector3.Cross( u, t );
+		}
+		public static bool operator ==( Quaternion a, Quaternion b ) { return Math.Abs( Dot( a, b ) ) > 0.999999f; }
+		public static bool operator !=( Quaternion a, Quaternion b ) { return !( a == b ); }
+		public override bool Equals( object o ) { return o is Quaternion && this == (Quaternion)o; }
+		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() ^ z.GetHashCode() ^ w.GetHashCode(); }
+	}
+
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public const float Infinity = float.PositiveInfinity;
+		public const float Epsilon = float.Epsilon;
+		public static float Abs( float f ) { return Math.Abs( f ); }
+		public static int Abs( int i ) { return Math.Abs( i ); }
+		public static float Sin( float f ) { return (float)Math.Sin( f ); }
+		public static float Cos( float f ) { return (float)Math.Cos( f ); }
+		public static float Tan( float f ) { return (float)Math.Tan( f ); }
+		public static float Asin( float f ) { return (float)Math.Asin( f ); }
+		public static float Acos( float f ) { return (float)Math.Acos( f ); }
+		public static float Atan( float f ) { return (float)Math.Atan( f ); }
+		public static float Atan2( float y, float x ) { return (float)Math.Atan2( y, x ); }
+		public static float Sqrt( float f ) { return (float)Math.Sqrt( f ); }
+		public static float Pow( float f, float p ) { return (float)Math.Pow( f, p ); }
+		public static float Sign( float f ) { return f >= 0 ? 1f : -1f; }
+		public static float Min( float a, float b ) { return a < b ? a : b; }
+		public static float Max( float a, float b ) { return a > b ? a : b; }
+		public static int Min( int a, int b ) { return a < b ? a : b; }
+		public static int Max( int a, int b ) { return a > b ? a : b; }
+		public static float Floor( float f ) { return (float)Math.Floor( f ); }
+		public static float Round( float f ) { return (float)Math.Round( f ); }
+		public static int FloorToInt( float f ) { return (int)Math.Floor( f ); }
+		public static int CeilToInt( float f ) { return (int)Math.Ceiling( f ); }
+		public static int RoundToInt( float f ) { return (int)Math.Round( f ); }
+		public static float Clamp( float v, float min, float max ) { return v < min ? min : v > max ? max : v; }
+		public static int Clamp( int v, int min, int max ) { return v < min ? min : v > max ? max : v; }
+		public static float Clamp01( float v ) { return Clamp( v, 0f, 1f ); }
+		public static float Lerp( float a, float b, float t ) { return a + ( b - a ) * Clamp01( t ); }
+		public static float InverseLerp( float a, float b, float v ) { return a == b ? 0f : Clamp01( ( v - a ) / ( b - a ) ); }
+		public static float Repeat( float t, float length ) { return Clamp( t - Floor( t / length ) * length, 0f, length ); }
+		public static float MoveTowards( float a, float b, float d ) { return Math.Abs( b - a ) <= d ? b : a + Sign( b - a ) * d; }
+		public static float SmoothDamp( float current, float target, ref float velocity, float smoothTime )
+		{
+			float dt = Time.deltaTime;
+			if( smoothTime < 1e-4f || dt <= 0 ) return dt <= 0 ? current : target;
+			float omega = 2f / smoothTime, x = omega * dt;
+			float exp = 1f / ( 1f + x + 0.48f * x * x + 0.235f * x * x * x );
+			float change = current - target, temp = ( velocity + omega * change ) * dt;
+			velocity = ( velocity - omega * temp ) * exp;
+			return target + ( change + temp ) * exp;
+		}
+		public static float LerpAngle( float a, float b, float t ) { float d = Repeat( b - a, 360 ); if( d > 180 ) d -= 360; return a + d * Clamp01( t ); }
+		public static float DeltaAngle( float a, float b ) { float d = Repeat( b - a, 360 ); return d > 180 ? d - 360 : d; }
+		public static bool Approximately( float a, float b ) { return Math.Abs( a - b ) < 1e-6f * Math.Max( 1f, Math.Max( Math.Abs( a ), Math.Abs( b ) ) ); }
+	}
+
+	public struct Color
+	{
+		public float r, g, b, a;
+		public Color( float r, float g, float b, float a ) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public Color( float r, float g, float b ) : this( r, g, b, 1f ) { }
+		public static Color white { get { return new Color( 1, 1, 1, 1 ); } }
+		public static Color black { get { return new Color( 0, 0, 0, 1 ); } }
+		public static Color red { get { return new Color( 1, 0, 0, 1 ); } }
+		public static Color green { get { return new Color( 0, 1, 0, 1 ); } }
+		public static Color blue { get { return new Color( 0, 0, 1, 1 ); } }
+		public static Color cyan { get { return new Color( 0, 1, 1, 1 ); } }
+		public static Color yellow { get { return new Color( 1, 0.92f, 0.016f, 1 ); } }
+		public static Color grey { get { return new Color( 0.5f, 0.5f, 0.5f, 1 ); } }
+		public static Color gray { get { return grey; } }
+		public static Color clear { get { return new Color( 0, 0, 0, 0 ); } }
+		public static Color Lerp( Color x, Color y, float t ) { t = Mathf.Clamp01( t ); return new Color( x.r + ( y.r - x.r ) * t, x.g + ( y.g - x.g ) * t, x.b + ( y.b - x.b ) * t, x.a + ( y.a - x.a ) * t ); }
+		public static Color operator *( Color c, float f ) { return new Color( c.r * f, c.g * f, c.b * f, c.a * f ); }
+		public static bool operator ==( Color x, Color y ) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
+		public static bool operator !=( Color x, Color y ) { return !( x == y ); }
+		public override bool Equals( object o ) { return o is Color && this == (Color)o; }
+		public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() ^ b.GetHashCode() ^ a.GetHashCode(); }
+		public override string ToString() { return string.Format( "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a ); }
+	}
+
+	public static class Random
+	{
+		/// <summary>The host may seed it for repeatable runs.</summary>
+		public static System.Random Source = new System.Random();
+		public static void InitState( int seed ) { Source = new System.Random( seed ); }
+		public static int Range( int min, int max ) { return max <= min ? min : Source.Next( min, max ); }
+		public static float Range( float min, float max ) { return min + (float)Source.NextDouble() * ( max - min ); }
+		public static float value { get { return (float)Source.NextDouble(); } }
+		public static Vector3 insideUnitSphere { get { Vector3 v; do { v = new Vector3( Range( -1f, 1f ), Range( -1f, 1f ), Range( -1f, 1f ) ); } while( v.sqrMagnitude > 1 ); return v; } }
+		public static Vector2 insideUnitCircle { get { Vector2 v; do { v = new Vector2( Range( -1f, 1f ), Range( -1f, 1f ) ); } while( v.sqrMagnitude > 1 ); return v; } }
+	}
+
+	public struct Rect
+	{
+		public float x, y, width, height;
+		public Rect( float x, float y, float width, float height ) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public bool Contains( Vector2 p ) { return p.x >= x && p.x < x + width && p.y >= y && p.y < y + height; }
+	}
+
+	public struct Bounds
+	{
+		public Vector3 center, size;
+		public Bounds( Vector3 center, Vector3 size ) { this.center = center; this.size = size; }
+		public Vector3 extents { get { return size * 0.5f; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
+		public bool Intersects( Bounds o )
+		{
+			return min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
+		}
+		public bool Contains( Vector3 p ) { return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z; }
+	}
+
+	public struct Ray
+	{
+		public Vector3 origin, direction;
+		public Ray( Vector3 origin, Vector3 direction ) { this.origin = origin; this.direction = direction.normalized; }
+		public Vector3 GetPoint( float d ) { return origin + direction * d; }
+	}
+}
