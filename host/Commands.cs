@@ -20,6 +20,10 @@ namespace Host
 		public static void Start( string prefsFile )
 		{
 			Engine.Reset();
+			EtceteraAndroidManager.Reset();
+			StoreBilling.PayForTest( false );
+			ChartboostSDK.Chartboost.Reset();
+			AdColony.Reset();
 			PlayerPrefs.FilePath = prefsFile;
 			PlayerPrefs.Load();
 			Scenes.Register();

@@ -1534,18 +1534,18 @@ public class GameManager : MonoBehaviour {
         Spawns = carReverseStartPositions;
       foreach (SpawnPoint spawn in Spawns) {
         // If practice mode, there is no AI player at all
-        if (bPracticeMode && spawn.spawnType == SpawnPoint.SpawnType.kAI) {
+        if (bPracticeMode && spawn.spawnType == SpawnPoint.eSpawnType.ST_AI_PLAYER) {
           // Practice has no AI car, so GetAIPlayer and GetAIPlayerCar return null there.
           continue;
         }
         
         Vector3 posStart = spawn.gameObject.transform.position;
-        GameObject newCar = (GameObject)Instantiate(spawn.spawnType == SpawnPoint.SpawnType.kAI ? pfbAICar : pfbGameCar[curFairy], posStart, spawn.gameObject.transform.rotation);
+        GameObject newCar = (GameObject)Instantiate(spawn.spawnType == SpawnPoint.eSpawnType.ST_AI_PLAYER ? pfbAICar : pfbGameCar[curFairy], posStart, spawn.gameObject.transform.rotation);
         
         GamePlayer newPlayer = (GamePlayer)newCar.GetComponent(typeof(GamePlayer));
         newPlayer.m_RotationY = spawn.gameObject.transform.eulerAngles.y;
         
-        if (spawn.spawnType == SpawnPoint.SpawnType.kAI) {
+        if (spawn.spawnType == SpawnPoint.eSpawnType.ST_AI_PLAYER) {
           newPlayer.SetAIControlled(true);
         } 
         else {

@@ -193,7 +193,7 @@ public class OptionsPanel : EMS_Panel
 		}
 		else
 		{
-			PopupManager.instance.ShowHelpOk(TextManager.GetText("NULL"));
+			PopupManager.instance.ShowMessageOk(this, TextManager.GetText("NULL"));
 			
 			// reset the music toggle
 			if(tglMusicOnOff.StateNum == 0)
@@ -222,7 +222,7 @@ public class OptionsPanel : EMS_Panel
 		}
 		else
 		{
-			PopupManager.instance.ShowHelpOk(TextManager.GetText("NULL"));
+			PopupManager.instance.ShowMessageOk(this, TextManager.GetText("NULL"));
 			if(tglSoundOnOff.StateNum == 0)
 			{
 				tglSoundOnOff.SetToggleState( 1 );

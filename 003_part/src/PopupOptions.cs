@@ -164,12 +164,12 @@ public class PopupOptions : PopupMessagePanel
                 if( txtValue == "Alnero Studios" || txtValue == "Bluefield Games" )
                 {
                     item.spriteText.SetCharacterSize( 30.0f );
-                    item.spriteText.SetColor( white.ColorFromRGB(63, 29, 105) );
+                    item.spriteText.SetColor( white.ColorFromRGB(63, 29, 105, 255) );
                 }
                 else
                 {
                     item.spriteText.SetCharacterSize( 26.0f );
-                    item.spriteText.SetColor( white.ColorFromRGB(124, 75, 181) );
+                    item.spriteText.SetColor( white.ColorFromRGB(124, 75, 181, 255) );
                 }
             }
             else if( bCustomLogo )

@@ -36,7 +36,7 @@ public class SpriteRoot : MonoBehaviour
 	public int CurrentAnim;
 	public string CurrentAnimName;
 	public Texture2D Texture;
-	public Color Color { get { return color; } }
+	public Color Color { get { return color; } set { color = value; } }
 	public virtual void SetColor( Color c ) { color = c; }
 	public void Hide( bool tf ) { hidden = tf; }
 	public bool IsHidden() { return hidden; }
@@ -76,6 +76,10 @@ public class AutoSpriteControlBase : SpriteRoot, IUIObject
 		set { if( spriteText != null ) spriteText.Text = value; }
 	}
 	public bool controlIsEnabled { get { return isEnabled; } set { isEnabled = value; } }
+	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+	public CONTROL_STATE controlState { get { return isEnabled ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED; } }
+	/// <summary>DISABLED makes the control inert; any other state enables it.</summary>
+	public void SetControlState( CONTROL_STATE s ) { isEnabled = s != CONTROL_STATE.DISABLED; }
 	public void SetInputDelegate( EZInputDelegate del ) { inputDelegate = del; }
 	public void AddInputDelegate( EZInputDelegate del ) { inputDelegate += del; }
 	public void SetValueChangedDelegate( EZValueChangedDelegate del ) { changeDelegate = del; }

@@ -134,7 +134,8 @@ namespace UnityEngine
 	}
 
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
-	public class AnimationState { public float speed = 1f, time, length = 1f, weight = 1f; public bool enabled; public WrapMode wrapMode; public string name; }
+	public enum PlayMode { StopSameLayer, StopAll }
+	public class AnimationState { public float speed = 1f, time, length = 1f, weight = 1f, normalizedTime; public bool enabled; public WrapMode wrapMode; public string name; }
 	public class Animation : Behaviour, IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
@@ -143,7 +144,8 @@ namespace UnityEngine
 		public bool playAutomatically = true;
 		public AnimationState this[ string name ] { get { AnimationState s; if( !states.TryGetValue( name, out s ) ) states[ name ] = s = new AnimationState { name = name }; return s; } }
 		public bool Play() { return true; }
-		public bool Play( string name ) { playing = name; return true; }
+		public bool Play( string name ) { playing = name; this[ name ].normalizedTime = 0; return true; }
+		public bool Play( string name, PlayMode mode ) { return Play( name ); }
 		public void CrossFade( string name ) { playing = name; }
 		public void CrossFade( string name, float fade ) { playing = name; }
 		public void Stop() { playing = null; }

@@ -40,6 +40,7 @@ namespace UnityEngine
 		/// <summary>Clears every object, scene and time counter: a fresh player.</summary>
 		public static void Reset()
 		{
+			foreach( GameObject go in objects ) { go.destroyed = true; foreach( Component c in go.components ) c.destroyed = true; }
 			objects.Clear(); behaviours.Clear(); destroyQueue.Clear(); scenes.Clear();
 			pendingScene = null; pendingAsync = null; fixedAccumulator = 0; QuitRequested = false;
 			Time.Reset(); Input.Reset(); Application.loadedLevelName = "";

@@ -66,6 +66,9 @@ namespace UnityEngine
 		public Component GetComponent( Type t ) { return owner.GetComponent( t ); }
 		public Component GetComponent( string t ) { return owner.GetComponent( t ); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+		public Component[] GetComponents( Type t ) { return Array.FindAll( owner.GetComponents<Component>(), c => t.IsInstanceOfType( c ) ); }
+		/// <summary>Unity 4's obsolete flag: the object's active state.</summary>
+		public bool active { get { return owner.activeInHierarchy; } set { owner.SetActive( value ); } }
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>( false ); }
 		public T[] GetComponentsInChildren<T>( bool includeInactive ) { return owner.GetComponentsInChildren<T>( includeInactive ); }
