@@ -37,11 +37,11 @@ namespace Host
 
 		/// <summary>Fills every still-empty inspector reference of the component with a blank
 		/// placeholder of the field's type, made as a child named after the field.</summary>
-		public static T Blanks<T>( T component ) where T : Component
+		public static T Blanks<T>( T component, params string[] leaveEmpty ) where T : Component
 		{
 			foreach( FieldInfo f in component.GetType().GetFields( BindingFlags.Instance | BindingFlags.Public ) )
 			{
-				if( f.GetValue( component ) as UnityEngine.Object != null || f.IsInitOnly ) continue;
+				if( f.GetValue( component ) as UnityEngine.Object != null || f.IsInitOnly || Array.IndexOf( leaveEmpty, f.Name ) >= 0 ) continue;
 				object blank = Blank( f.FieldType, f.Name, component.gameObject );
 				if( blank != null ) f.SetValue( component, blank );
 			}
@@ -60,6 +60,24 @@ namespace Host
 			}
 			if( type == typeof( Texture2D ) ) return new Texture2D( 2, 2 ) { name = name };
 			return null;
+		}
+
+		/// <summary>Count children named name1, name2, ... each with a T.</summary>
+		public static T[] Many<T>( string name, int count, GameObject parent ) where T : Component
+		{
+			T[] all = new T[ count ];
+			for( int i = 0; i < count; i++ ) all[ i ] = Add<T>( name + ( i + 1 ), parent );
+			return all;
+		}
+
+		/// <summary>A list-row prefab: a UIListItemContainer with the row's script, its fields blank-filled.</summary>
+		public static T Row<T>( string name ) where T : Component
+		{
+			GameObject go = new GameObject( name );
+			go.AddComponent<UIListItemContainer>();
+			T row = Blanks( go.AddComponent<T>() );
+			Engine.Prefab( go );
+			return row;
 		}
 
 		public static AudioClip Clip( string name ) { return new AudioClip { name = name }; }

@@ -72,6 +72,10 @@ namespace Host
 					else { field.Type( rest ); Engine.Step( Frame ); }
 					break;
 				}
+				case "alert":
+					if( EtceteraAndroid.Shown == null ) output.WriteLine( "no alert on screen" );
+					else { EtceteraAndroidManager.Answer( ( arg + " " + rest ).Trim() ); Engine.Step( Frame ); }
+					break;
 				case "show": output.Write( Show() ); break;
 				case "prefs": output.Write( PlayerPrefs.Dump() ); break;
 				case "quit": Application.Quit(); break;
@@ -83,13 +87,16 @@ namespace Host
 		static float F( string s ) { return float.Parse( s, CultureInfo.InvariantCulture ); }
 		static KeyCode Key( string s ) { return (KeyCode)Enum.Parse( typeof( KeyCode ), s, true ); }
 
-		/// <summary>The active control of that name (the last made, if several).</summary>
+		/// <summary>The active, shown control of that name or path ending ("Level1/btnItem"); the
+		/// last made, if several.</summary>
 		public static AutoSpriteControlBase Control( string name )
 		{
 			AutoSpriteControlBase found = null;
 			foreach( GameObject go in Engine.SceneObjects() )
-				if( go.name == name && go.activeInHierarchy && go.GetComponent<AutoSpriteControlBase>() != null )
-					found = go.GetComponent<AutoSpriteControlBase>();
+			{
+				AutoSpriteControlBase c = go.GetComponent<AutoSpriteControlBase>();
+				if( c != null && go.activeInHierarchy && !c.IsHidden() && ( go.name == name || Path( go.transform ).EndsWith( "/" + name ) ) ) found = c;
+			}
 			return found;
 		}
 
@@ -97,6 +104,7 @@ namespace Host
 		public static string Show()
 		{
 			StringBuilder sb = new StringBuilder( "scene " + Application.loadedLevelName + "\n" );
+			if( EtceteraAndroid.Shown != null ) sb.Append( "  alert: " + string.Join( " | ", EtceteraAndroid.Shown ) + "\n" );
 			foreach( GameObject go in Engine.SceneObjects() )
 			{
 				if( !go.activeInHierarchy ) continue;
@@ -106,14 +114,15 @@ namespace Host
 			return sb.ToString();
 		}
 
-		static string Path( Transform t ) { return t.parent == null ? t.name : Path( t.parent ) + "/" + t.name; }
+		public static string Path( Transform t ) { return t.parent == null ? t.name : Path( t.parent ) + "/" + t.name; }
 
 		static string Describe( GameObject go )
 		{
 			TextMesh tm = go.GetComponent<TextMesh>();
-			if( tm != null ) return ": \"" + tm.text.Replace( "\n", "\\n" ) + "\"";
+			if( tm != null ) return tm.text.Length == 0 ? null : ": \"" + tm.text.Replace( "\n", "\\n" ) + "\"";
 			SpriteText st = go.GetComponent<SpriteText>();
-			if( st != null ) return st.hidden ? null : ": \"" + st.Text.Replace( "\n", "\\n" ) + "\"";
+			AutoSpriteControlBase owner = go.transform.parent != null ? go.transform.parent.GetComponent<AutoSpriteControlBase>() : null;
+			if( st != null ) return st.hidden || st.Text.Length == 0 || ( owner != null && owner.spriteText == st ) ? null : ": \"" + st.Text.Replace( "\n", "\\n" ) + "\"";
 			UIStateToggleBtn toggle = go.GetComponent<UIStateToggleBtn>();
 			if( toggle != null ) return " [toggle state " + toggle.StateNum + "]";
 			UIRadioBtn radio = go.GetComponent<UIRadioBtn>();
@@ -123,9 +132,11 @@ namespace Host
 			UITextField field = go.GetComponent<UITextField>();
 			if( field != null ) return " [text field \"" + field.Text + "\"]";
 			AutoSpriteControlBase button = go.GetComponent<AutoSpriteControlBase>();
+			if( button != null && button.IsHidden() ) return null;
 			if( button != null ) return " [button" + ( button.controlIsEnabled ? "" : ", disabled" ) + ( button.Text.Length > 0 ? " \"" + button.Text + "\"" : "" ) + "]";
 			SpriteRoot sprite = go.GetComponent<SpriteRoot>();
-			if( sprite != null && !sprite.IsHidden() ) return " [sprite" + ( sprite.CurrentAnim != 0 ? " frame " + sprite.CurrentAnim : "" ) + "]";
+			if( sprite != null && sprite.IsHidden() ) return null;
+			if( sprite != null ) return " [sprite" + ( sprite is PackedSprite ? " frame " + sprite.CurrentAnim : "" ) + "]";
 			return null;
 		}
 	}

@@ -30,6 +30,8 @@ namespace Host
 			intro.m_PublisherScreen = Build.Add<SimpleSprite>( "PublisherSplash" ).gameObject;
 			intro.m_EMScreen = Build.Add<SimpleSprite>( "StudioSplash" ).gameObject;
 			Build.Add<TiltInput>( "TiltInput" );
+			Build.Add<WebServiceHandler>( "WebServiceHandler" ).BaseURL = Options.Server;
+			Build.Add<AndroidFlipAndQuit>( "AndroidFlipAndQuit" );
 		}
 
 		static void LoadingScreen()
@@ -43,20 +45,7 @@ namespace Host
 			ls.msgSpr1 = Build.Add<SimpleSprite>( "sprTip2", ls.parentMsgBox ).gameObject;
 			ls.msgSpr2 = Build.Add<SimpleSprite>( "sprTip4", ls.parentMsgBox ).gameObject;
 			Build.Button( "btnPlay", ls.parentMsgBox, ls, "OnPlayEvent" );
-		}
-
-		static void MainMenu()
-		{
-			Transitions();
-			GameObject managers = Build.Obj( "Managers" );
-			MusicManager music = managers.AddComponent<MusicManager>();
-			music.m_AudioPlayback = managers.AddComponent<AudioSource>();
-			music.m_Tracks = new[] { Build.Clip( "MenuMusic" ) };
-			MainMenuManager mmm = managers.AddComponent<MainMenuManager>();
-			mmm.clipButtonClick = Build.Clip( "ButtonClick" );
-			mmm.levelsData = LevelsData( managers );
-			Build.Obj( "CameraMenuPanels" ).AddComponent<Camera>();
-			Build.Obj( "CameraPopupPanels" ).AddComponent<Camera>();
+			Build.Add<AndroidFlipAndQuit>( "AndroidFlipAndQuit" );
 		}
 
 		/// <summary>The five levels in eLevelName order, each with its fifteen achievements.</summary>

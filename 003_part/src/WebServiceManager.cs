@@ -9,6 +9,7 @@ using System.Collections;
 public class WebServiceManager : MonoBehaviour
 {
 	public static WebServiceManager instance;
+	public string BaseURL = "https://apps.alnero.example";
 	
 	enum eServiceType
 	{
@@ -135,7 +136,7 @@ public class WebServiceManager : MonoBehaviour
 		debugForm.AddField("paramdata", dataString);
 		// This post uses m_CurrentRequest, not m_hWebUpdate, so it can run beside a charity or
 		// coupon request without touching m_ServiceType.
-		m_CurrentRequest = new WWW("https://apps.alnero.example/app/sirenix/hearts", pData, headers);
+		m_CurrentRequest = new WWW(BaseURL + "/app/sirenix/hearts", pData, headers);
 	}
 	
 	/// <summary>
@@ -156,7 +157,7 @@ public class WebServiceManager : MonoBehaviour
 			m_bServiceComplete = false;
 			m_bServiceSuccess = false;
 			m_ServiceType = WebServiceManager.eServiceType.ST_CHARITYHEARTS;
-			m_hWebUpdate = new WWW("https://apps.alnero.example/app/sirenix/hearts");
+			m_hWebUpdate = new WWW(BaseURL + "/app/sirenix/hearts");
 		}
 	}
 
@@ -188,7 +189,7 @@ public class WebServiceManager : MonoBehaviour
 				m_bServiceComplete = false;
 				m_bServiceSuccess = false;
 				m_ServiceType = WebServiceManager.eServiceType.ST_COUPON;
-				m_hWebUpdate = new WWW("https://apps.alnero.example/app/sirenix/coupon?code=" + CouponCode);
+				m_hWebUpdate = new WWW(BaseURL + "/app/sirenix/coupon?code=" + CouponCode);
 				// Kept so Update can record this code once the server answers with hearts.
 				m_CurrentCouponCode = CouponCode;
 				return true;

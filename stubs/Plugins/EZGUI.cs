@@ -70,10 +70,11 @@ public class AutoSpriteControlBase : SpriteRoot, IUIObject
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
 	public SpriteText spriteText;
+	string text = "";
 	public virtual string Text
 	{
-		get { return spriteText != null ? spriteText.Text : ""; }
-		set { if( spriteText != null ) spriteText.Text = value; }
+		get { return spriteText != null ? spriteText.Text : text; }
+		set { if( spriteText != null ) spriteText.Text = value; else text = value ?? ""; }
 	}
 	public bool controlIsEnabled { get { return isEnabled; } set { isEnabled = value; } }
 	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
@@ -88,7 +89,7 @@ public class AutoSpriteControlBase : SpriteRoot, IUIObject
 	/// <summary>A finger down and up on the control, as the host's tap command gives it.</summary>
 	public void Tap()
 	{
-		if( !isEnabled || !gameObject.activeInHierarchy || UIManager.IsLocked ) return;
+		if( !isEnabled || IsHidden() || !gameObject.activeInHierarchy || UIManager.IsLocked ) return;
 		Send( POINTER_INFO.INPUT_EVENT.PRESS );
 		Send( POINTER_INFO.INPUT_EVENT.RELEASE );
 		OnTapped();
@@ -190,6 +191,7 @@ public class UIScrollList : MonoBehaviour
 	public IUIListObject CreateItem( GameObject prefab, string text )
 	{
 		GameObject copy = (GameObject)Instantiate( prefab );
+		copy.name = prefab.name + items.Count;
 		copy.transform.SetParent( transform, false );
 		IUIListObject item = copy.GetComponent<IUIListObject>();
 		item.Index = items.Count;
@@ -208,11 +210,17 @@ public class UIScrollList : MonoBehaviour
 /// <summary>A panel of a panel manager.</summary>
 public class UIPanel : MonoBehaviour { }
 
-/// <summary>Brings in one of its child panels by name, dismissing the current one.</summary>
+/// <summary>Brings in one of its child panels by name, dismissing the current one. At Start every
+/// panel but the initial one is hidden.</summary>
 public class UIPanelManager : MonoBehaviour
 {
 	public enum MENU_DIRECTION { Forwards, Backwards, Auto, NONE, LEFT }
-	public GameObject CurrentPanel;
+	public GameObject CurrentPanel, initialPanel;
+	void Start()
+	{
+		foreach( Transform panel in transform ) panel.gameObject.SetActive( panel.gameObject == initialPanel );
+		CurrentPanel = initialPanel;
+	}
 	public void BringIn( string panelName ) { BringIn( panelName, MENU_DIRECTION.Auto ); }
 	public void BringIn( string panelName, MENU_DIRECTION direction )
 	{

@@ -37,6 +37,16 @@ namespace Game.Tests
 			return Do( "wait 1" );
 		}
 
+		/// <summary>The active object of that name, or null.</summary>
+		public static GameObject Active( string name )
+		{
+			foreach( GameObject go in Engine.SceneObjects() )
+				if( go.activeInHierarchy && ( go.name == name || Commands.Path( go.transform ).EndsWith( "/" + name ) ) ) return go;
+			return null;
+		}
+
+		public static string Text( string name ) { return Active( name ).GetComponent<TextMesh>().text; }
+
 		public void Dispose() { Engine.Log = Console.WriteLine; File.Delete( PrefsFile ); }
 	}
 }
