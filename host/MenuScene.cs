@@ -118,6 +118,7 @@ namespace Host
 		{
 			T popup = Build.Add<T>( name, Build.Obj( "Panel" + name, popupPanels ) );
 			GameObject go = popup.gameObject;
+			popup.textWidthLimit = 40;
 			if( System.Array.IndexOf( leaveEmpty, "btnOK" ) < 0 ) popup.btnOK = Build.Button( "btnOK", go, popup, "OnOkEvent" );
 			if( System.Array.IndexOf( leaveEmpty, "btnCancel" ) < 0 ) popup.btnCancel = Build.Button( "btnCancel", go, popup, "OnCancelEvent" );
 			if( System.Array.IndexOf( leaveEmpty, "btnNo" ) < 0 ) popup.btnNo = Build.Button( "btnNo", go, popup, "OnNoEvent" );

@@ -12,6 +12,11 @@ namespace Host
 			Engine.RegisterScene( "Intro", Intro );
 			Engine.RegisterScene( "LoadingScreen", LoadingScreen );
 			Engine.RegisterScene( "MainMenu", MainMenu );
+			for( int track = 0; track < 5; track++ )
+			{
+				int index = track;
+				Engine.RegisterScene( "Track" + ( track + 1 ), () => Track( index ) );
+			}
 		}
 
 		/// <summary>The fade sprite every scene has.</summary>

@@ -66,10 +66,14 @@ public static class TextManager
 
 	/// <summary>
 	/// Breaks text into lines of at most width characters at the spaces; a longer word keeps a line
-	/// of its own. Line breaks already in the text stay.
+	/// of its own. Line breaks already in the text stay; a width of 0 or less leaves it whole.
 	/// </summary>
 	public static string Reflow( string text, int width )
 	{
+		if( width <= 0 )
+		{
+			return text;
+		}
 		StringBuilder result = new StringBuilder();
 		foreach( string paragraph in text.Split( '\n' ) )
 		{
