@@ -83,7 +83,10 @@ public class InventoryManager : MonoBehaviour
 	{
 		foreach( InventoryItem item in items.Values )
 		{
-			PlayerPrefs.SetInt( KeyPrefix + item.InventoryID, item.CurrentQuantity );
+			if( item.CurrentQuantity != 0 || PlayerPrefs.HasKey( KeyPrefix + item.InventoryID ) )
+			{
+				PlayerPrefs.SetInt( KeyPrefix + item.InventoryID, item.CurrentQuantity );
+			}
 		}
 		PlayerPrefs.Save();
 	}
