@@ -17,10 +17,11 @@ public class PopupCharityHearts : PopupMessagePanel
 	
 	public override void OnEnable()
 	{
-		// Each time the panel is shown the counter shows an updating message until something else
-		// sets it.
+		// Each time the panel is shown the counter shows an updating message until the charity
+		// total comes back from the web service.
 		txtCounterHearts.SetCharacterSize(38f);
 		txtCounterHearts.Text = TextManager.GetText("MSG_UPDATING");
+		WebServiceManager.instance.StartRetrievingCharityHearts();
 	}
 	
 	
@@ -45,7 +46,11 @@ public class PopupCharityHearts : PopupMessagePanel
 	// Update is called once per frame
 	void Update () 
 	{
-	
+		bool bSuccess;
+		if (WebServiceManager.instance.IsWebServiceComplete(out bSuccess) && bSuccess)
+		{
+			txtCounterHearts.Text = WebServiceManager.instance.GetNumCharityHearts().ToString();
+		}
 	}
 	
 	void OnPlayGaltelorClubEvent()
