@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Host
 {
-	static class Build
+	public static class Build
 	{
 		public static GameObject Obj( string name, GameObject parent = null )
 		{
@@ -42,7 +42,7 @@ namespace Host
 			foreach( FieldInfo f in component.GetType().GetFields( BindingFlags.Instance | BindingFlags.Public ) )
 			{
 				if( f.GetValue( component ) as UnityEngine.Object != null || f.IsInitOnly || Array.IndexOf( leaveEmpty, f.Name ) >= 0 ) continue;
-				object blank = Blank( f.FieldType, f.Name, component.gameObject );
+				object blank = f.FieldType == typeof( GameObject ) && f.Name.Replace( "m_", "" ).StartsWith( "pfb" ) ? Effect( f.Name ) : Blank( f.FieldType, f.Name, component.gameObject );
 				if( blank != null ) f.SetValue( component, blank );
 			}
 			return component;
@@ -78,6 +78,14 @@ namespace Host
 			T row = Blanks( go.AddComponent<T>() );
 			Engine.Prefab( go );
 			return row;
+		}
+
+		/// <summary>A blank effect prefab: a particle system that removes itself when it ends.</summary>
+		public static GameObject Effect( string name )
+		{
+			GameObject go = new GameObject( name );
+			go.AddComponent<customCFX_AutoDestructShuriken>();
+			return Engine.Prefab( go );
 		}
 
 		public static AudioClip Clip( string name ) { return new AudioClip { name = name }; }

@@ -134,6 +134,7 @@ namespace Host
 			AutoSpriteControlBase button = go.GetComponent<AutoSpriteControlBase>();
 			if( button != null && button.IsHidden() ) return null;
 			if( button != null ) return " [button" + ( button.controlIsEnabled ? "" : ", disabled" ) + ( button.Text.Length > 0 ? " \"" + button.Text + "\"" : "" ) + "]";
+			if( go.GetComponent<CharacterController>() != null ) return " [at " + go.transform.position + ", heading " + Mathf.RoundToInt( go.transform.eulerAngles.y ) + "]";
 			SpriteRoot sprite = go.GetComponent<SpriteRoot>();
 			if( sprite != null && sprite.IsHidden() ) return null;
 			if( sprite != null ) return " [sprite" + ( sprite is PackedSprite ? " frame " + sprite.CurrentAnim : "" ) + "]";

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Host
 {
-	static partial class Scenes
+	public static partial class Scenes
 	{
 		static void MainMenu()
 		{

@@ -1141,7 +1141,7 @@ public class GameManager : MonoBehaviour {
         try {
            // The trigger method is found by name at runtime. Renaming a TriggerSpell method breaks
            // only here, and the failure goes to the log instead of throwing.
-           Player.GetType().InvokeMember(Func, BindingFlags.Public | BindingFlags.InvokeMethod, null, Player, null);
+           Player.GetType().InvokeMember(Func, BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod, null, Player, null);
         } catch {
           Debug.Log("Error: Failed to find member script " + Func);
         }

@@ -262,7 +262,12 @@ namespace UnityEngine
 		public static void LogWarning( object message, Object context ) { LogWarning( message ); }
 		public static void LogError( object message ) { Engine.Log( "Error: " + message ); }
 		public static void LogError( object message, Object context ) { LogError( message ); }
-		public static void LogException( Exception e ) { Engine.Log( "Exception: " + e ); }
+		/// <summary>The exception and the script line it came from.</summary>
+		public static void LogException( Exception e )
+		{
+			string[] frames = e.StackTrace == null ? new string[ 0 ] : e.StackTrace.Split( '\n' );
+			Engine.Log( "Exception: " + e.GetType().Name + ": " + e.Message + ( frames.Length > 0 ? " " + frames[ 0 ].Trim() : "" ) );
+		}
 		public static void DrawLine( Vector3 a, Vector3 b ) { }
 		public static void DrawLine( Vector3 a, Vector3 b, Color c ) { }
 		public static void DrawRay( Vector3 a, Vector3 d ) { }

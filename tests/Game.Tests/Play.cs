@@ -47,6 +47,39 @@ namespace Game.Tests
 
 		public static string Text( string name ) { return Active( name ).GetComponent<TextMesh>().text; }
 
+		/// <summary>Drives the human boat along the track's centre line for that long, steering by
+		/// tilt toward a point a little ahead, as a player would.</summary>
+		public Play Drive( float seconds )
+		{
+			Vector3[] line = Scenes.CentreLine( TrackManager.instance.m_TrackIndex );
+			int step = PlayerPrefs.GetInt( "GameInfo_TrackDirection" ) == 1 ? -2 : 2;
+			for( float t = 0; t < seconds; t += Commands.Frame )
+			{
+				GamePlayer boat = System.Array.Find( UnityEngine.Object.FindObjectsOfType<GamePlayer>(), p => !p.IsAIControlled() );
+				if( boat != null )
+				{
+					Vector3 at = boat.transform.position;
+					int nearest = 0;
+					for( int i = 1; i < line.Length; i++ )
+						if( ( line[ i ] - at ).sqrMagnitude < ( line[ nearest ] - at ).sqrMagnitude ) nearest = i;
+					Vector3 to = line[ ( nearest + step + line.Length ) % line.Length ] - at;
+					float error = Mathf.DeltaAngle( boat.transform.eulerAngles.y, Mathf.Atan2( to.x, to.z ) * Mathf.Rad2Deg );
+					Input.acceleration = new Vector3( Mathf.Clamp( error / 40f, -0.25f, 0.25f ), 0f, -1f );
+				}
+				Engine.Step( Commands.Frame );
+			}
+			Input.acceleration = new Vector3( 0f, 0f, -1f );
+			return this;
+		}
+
+		/// <summary>From the menu through level select and the loading screen into a race.</summary>
+		public Play Race( int level, int mode, int fairy = 0 )
+		{
+			ToMenu().Do( "tap btnPlay", "wait 0.2", "tap Level" + level + "/btnItem", "wait 0.2", "tap Mode" + mode + "/btnItem", "wait 0.2", "tap Fairy" + fairy + "/btnItem", "wait 1", "tap btnPlay", "wait 1.5" );
+			Assert.Equal( "Track" + ( level + 1 ), Application.loadedLevelName );
+			return this;
+		}
+
 		public void Dispose() { Engine.Log = Console.WriteLine; File.Delete( PrefsFile ); }
 	}
 }
