@@ -269,7 +269,7 @@ namespace Host
 			heart.m_bIsCharityHeart = charity;
 			heart.gameObject.AddComponent<MeshRenderer>();
 			heart.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-			heart.GetComponent<SphereCollider>().radius = 1.5f;
+			heart.GetComponent<SphereCollider>().radius = 2.5f;
 			return Build.Blanks( heart );
 		}
 
