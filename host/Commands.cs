@@ -65,6 +65,19 @@ namespace Host
 					else { control.Tap(); Engine.Step( Frame ); }
 					break;
 				}
+				case "touch":
+				{
+					GameObject target = Find( arg );
+					Camera camera = target == null ? null : target.transform.GetComponentInParent<Camera>();
+					if( camera == null ) { output.WriteLine( "no active object on a camera named " + arg ); break; }
+					Vector2 at = camera.WorldToScreenPoint( target.transform.position );
+					Input.touches = new[] { new Touch { fingerId = 1, position = at, phase = TouchPhase.Began } };
+					Engine.Step( Frame );
+					Input.touches = new[] { new Touch { fingerId = 1, position = at, phase = TouchPhase.Ended } };
+					Engine.Step( Frame );
+					Input.touches = new Touch[ 0 ];
+					break;
+				}
 				case "type":
 				{
 					UITextField field = Control( arg ) as UITextField;
@@ -86,6 +99,14 @@ namespace Host
 
 		static float F( string s ) { return float.Parse( s, CultureInfo.InvariantCulture ); }
 		static KeyCode Key( string s ) { return (KeyCode)Enum.Parse( typeof( KeyCode ), s, true ); }
+
+		/// <summary>The active object of that name or path ending ("Rim/Stick"), or null.</summary>
+		public static GameObject Find( string name )
+		{
+			foreach( GameObject go in Engine.SceneObjects() )
+				if( go.activeInHierarchy && ( go.name == name || Path( go.transform ).EndsWith( "/" + name ) ) ) return go;
+			return null;
+		}
 
 		/// <summary>The active, shown control of that name or path ending ("Level1/btnItem"); the
 		/// last made, if several.</summary>

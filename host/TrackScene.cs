@@ -39,14 +39,13 @@ namespace Host
 			gm.mainCamera = camera;
 			gm.mainCameraFollowCmp = follow;
 			gm.pfbGameCar = new GameObject[ 6 ];
-			for( int i = 0; i < 6; i++ ) gm.pfbGameCar[ i ] = Car( "Fairy" + ( (eFairy)i ), "Player" );
-			gm.pfbAICar = Car( "Tritannus", "AIPlayer" );
+			for( int i = 0; i < 6; i++ ) gm.pfbGameCar[ i ] = Car( "Fairy" + ( (eFairy)i ), "HumanPlayer" );
+			gm.pfbAICar = Car( "Tritannus", "Player" );
 			gm.carStartPositions = Spawns( "Start", index, false );
 			gm.carReverseStartPositions = Spawns( "ReverseStart", index, true );
 			gm.pfbFishShoals = new[] { Engine.Prefab( Build.Blanks( Build.Add<FishShoal>( "FishShoal" ) ).gameObject ) };
 			gm.parentObjBarrels = Build.Obj( "DroppedBarrels" );
-			gm.pfbPollutionBarrel = Engine.Prefab( Barrel( "DroppedBarrel", null ).gameObject );
-			gm.pfbPollutionBarrel.AddComponent<Rigidbody>();
+			gm.pfbPollutionBarrel = Engine.Prefab( Floating( Barrel( "DroppedBarrel", null ) ).gameObject );
 			gm.sprTrixIcons = Build.Many<UIButton>( "sprTrix", 3, dpad );
 			gm.spellSprPositions = new GameObject[ 3 ];
 			for( int i = 0; i < 3; i++ ) gm.spellSprPositions[ i ] = Build.Obj( "spellSlot" + i, dpad );
@@ -102,6 +101,12 @@ namespace Host
 			player.m_RenderModelObject.AddComponent<MeshRenderer>();
 			player.m_pfbDirectSpell = Engine.Prefab( Build.Blanks( Build.Add<SpellBullet>( "SpellBullet" ) ).gameObject );
 			player.m_pfbDirectSpell.AddComponent<SphereCollider>().isTrigger = true;
+			foreach( string field in new[] { "m_ShieldFXObj", "m_SirenixFXObj", "m_BoostFXObj" } )
+			{
+				GameObject fx = new GameObject( field.Substring( 2 ) );
+				fx.AddComponent<MeshRenderer>();
+				typeof( GamePlayer ).GetField( field ).SetValue( player, Engine.Prefab( fx ) );
+			}
 			Build.Blanks( player, "m_DebugObj" );
 			return Engine.Prefab( car );
 		}
@@ -243,22 +248,40 @@ namespace Host
 			Build.Obj( "Shoals" );
 			GameObject seabed = Build.Obj( "Seabed" );
 			seabed.layer = 10;
-			seabed.transform.position = new Vector3( 0f, -8f, 0f );
+			seabed.transform.position = new Vector3( 0f, -5.15f, 0f );
 			seabed.AddComponent<BoxCollider>().size = new Vector3( 2000f, 1f, 2000f );
-			for( int i = 3; i < line.Length; i++ )
+			for( int i = 3; i < line.Length - 3; i++ )
 			{
 				Vector3 at = line[ i ] + Vector3.up * 1.65f;
-				if( i % 10 == 5 ) Place( Barrel( "Barrel" + i, barrels ).transform, at ).gameObject.AddComponent<Rigidbody>().useGravity = false;
-				else if( i % 10 == 8 ) Place( Build.Blanks( Build.Add<RingTrigger>( "Ring" + i, rings ) ).transform, at ).gameObject.AddComponent<SphereCollider>().isTrigger = true;
+				if( i >= 30 && i < 36 ) Ring( "Ring" + i, rings, at );
+				else if( i % 10 == 5 ) Place( Floating( Barrel( "Barrel" + i, barrels ) ).transform, at + Vector3.up * 8f );
 				else if( i % 20 == 2 ) Place( Heart( "CharityHeart" + i, charity, true ).transform, at );
 				else if( i % 20 == 12 ) Place( Shell( "Shell" + i, shells ).transform, at + Vector3.left * 4f );
-				else if( i % 20 == 15 ) Place( Barrel( "StaticBarrel" + i, staticBarrels ).transform, at ).GetComponent<PollutionTrigger>().bFloatingBarrel = false;
+				else if( i % 20 == 17 ) Place( Barrel( "StaticBarrel" + i, staticBarrels ).transform, at ).GetComponent<PollutionTrigger>().bFloatingBarrel = false;
 				else Place( Heart( "Heart" + i, hearts, false ).transform, at );
 			}
 			HigherCeilingZone zone = Build.Add<HigherCeilingZone>( "HigherCeilingZone" );
 			Place( zone.transform, line[ line.Length / 2 ] );
 			zone.gameObject.AddComponent<BoxCollider>().size = new Vector3( 30f, 20f, 30f );
 			zone.GetComponent<BoxCollider>().isTrigger = true;
+		}
+
+		/// <summary>A light barrel with drag, so it settles near the water it falls to.</summary>
+		static PollutionTrigger Floating( PollutionTrigger barrel )
+		{
+			Rigidbody body = barrel.gameObject.AddComponent<Rigidbody>();
+			body.mass = 0.1f;
+			body.drag = 2f;
+			return barrel;
+		}
+
+		static void Ring( string name, GameObject parent, Vector3 at )
+		{
+			RingTrigger ring = Build.Blanks( Build.Add<RingTrigger>( name, parent ) );
+			Place( ring.transform, at );
+			SphereCollider trigger = ring.gameObject.AddComponent<SphereCollider>();
+			trigger.isTrigger = true;
+			trigger.radius = 2.5f;
 		}
 
 		static Transform Place( Transform t, Vector3 at ) { t.position = at; return t; }

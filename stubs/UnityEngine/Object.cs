@@ -72,6 +72,7 @@ namespace UnityEngine
 		/// <summary>Unity 4's obsolete flag: the object's active state.</summary>
 		public bool active { get { return owner.activeInHierarchy; } set { owner.SetActive( value ); } }
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+		public T GetComponentInParent<T>() { for( Transform t = transform; t != null; t = t.parent ) { T c = t.gameObject.GetComponent<T>(); if( c != null ) return c; } return default( T ); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>( false ); }
 		public T[] GetComponentsInChildren<T>( bool includeInactive ) { return owner.GetComponentsInChildren<T>( includeInactive ); }
 		public void SendMessage( string method ) { owner.SendMessage( method ); }

@@ -38,12 +38,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The active object of that name, or null.</summary>
-		public static GameObject Active( string name )
-		{
-			foreach( GameObject go in Engine.SceneObjects() )
-				if( go.activeInHierarchy && ( go.name == name || Commands.Path( go.transform ).EndsWith( "/" + name ) ) ) return go;
-			return null;
-		}
+		public static GameObject Active( string name ) { return Commands.Find( name ); }
 
 		public static string Text( string name ) { return Active( name ).GetComponent<TextMesh>().text; }
 
