@@ -89,6 +89,7 @@ namespace Host
 					if( EtceteraAndroid.Shown == null ) output.WriteLine( "no alert on screen" );
 					else { EtceteraAndroidManager.Answer( ( arg + " " + rest ).Trim() ); Engine.Step( Frame ); }
 					break;
+				case "focus": Engine.SendToAll( "OnApplicationFocus", arg != "off" ); Engine.Step( Frame ); break;
 				case "show": output.Write( Show() ); break;
 				case "prefs": output.Write( PlayerPrefs.Dump() ); break;
 				case "quit": Application.Quit(); break;

@@ -66,7 +66,7 @@ namespace Host
 			gm.sprGameTrackerSelkie = Build.Add<PackedSprite>( "sprGameTrackerSelkie", gm.sprGameTrackerLine );
 			Build.Button( "btnPause", dpad, gm, "OnPauseButtonPressed" );
 			GameObject thumbstick = Build.Obj( "Thumbstick", dpad );
-			Build.Obj( "Stick", Build.Obj( "Rim", thumbstick ) );
+			Build.Add<SimpleSprite>( "Stick", Build.Add<SimpleSprite>( "Rim", thumbstick ).gameObject );
 			Build.Obj( "dpad_btnBarrel", Build.Obj( "AccelBrake", dpad ) );
 			Build.Obj( "dpad_btnBrake", dpad );
 			Build.Obj( "LeftPanel", dpad );
@@ -246,6 +246,7 @@ namespace Host
 			GameObject hearts = Build.Obj( "Hearts" ), charity = Build.Obj( "CharityHearts" ), barrels = Build.Obj( "PollutionBarrels" );
 			GameObject staticBarrels = Build.Obj( "StaticPollutionBarrels" ), shells = Build.Obj( "PollutedShells" ), rings = Build.Obj( "Rings" );
 			Build.Obj( "Shoals" );
+			Build.Add<AudioSource>( "SeaSound" ).gameObject.AddComponent<MuteSoundFX>();
 			GameObject seabed = Build.Obj( "Seabed" );
 			seabed.layer = 10;
 			seabed.transform.position = new Vector3( 0f, -5.15f, 0f );

@@ -123,6 +123,12 @@ namespace UnityEngine
 			return result;
 		}
 
+		/// <summary>A message to every active script, as Unity sends OnApplicationFocus and OnApplicationPause.</summary>
+		public static void SendToAll( string message, object arg )
+		{
+			foreach( MonoBehaviour mb in Live() ) if( mb.awoken && Has( mb, message ) ) Call( mb, message, arg );
+		}
+
 		internal static void QueueDestroy( Object obj, float t ) { destroyQueue.Add( new KeyValuePair<Object, float>( obj, Time.time + t ) ); }
 		internal static void DestroyNow( Object obj )
 		{
