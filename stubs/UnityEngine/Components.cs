@@ -116,13 +116,20 @@ namespace UnityEngine
 	public enum LightType { Spot, Directional, Point }
 	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f, range = 10f; public LightType type; }
 	public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+	/// <summary>A scene's render settings: each scene load starts from these defaults.</summary>
 	public static class RenderSettings
 	{
 		public static bool fog;
-		public static FogMode fogMode = FogMode.ExponentialSquared;
-		public static Color fogColor = Color.grey, ambientLight = Color.grey;
-		public static float fogDensity = 0.01f, fogStartDistance, fogEndDistance = 300f;
+		public static FogMode fogMode;
+		public static Color fogColor, ambientLight;
+		public static float fogDensity, fogStartDistance, fogEndDistance;
 		public static Material skybox;
+		static RenderSettings() { Reset(); }
+		internal static void Reset()
+		{
+			fog = false; fogMode = FogMode.ExponentialSquared; fogColor = ambientLight = Color.grey;
+			fogDensity = 0.01f; fogStartDistance = 0f; fogEndDistance = 300f; skybox = null;
+		}
 	}
 	public static class Gizmos
 	{

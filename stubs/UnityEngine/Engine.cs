@@ -168,6 +168,7 @@ namespace UnityEngine
 			}
 			foreach( GameObject go in objects.ToArray() )
 				if( go.transform.parent == null && !go.keptOnLoad ) DestroyNow( go );
+			RenderSettings.Reset();
 			Building = true;
 			int first = objects.Count;
 			try { builder(); }

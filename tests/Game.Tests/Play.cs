@@ -67,6 +67,14 @@ namespace Game.Tests
 			return this;
 		}
 
+		/// <summary>Drives until the game-over panel shows (a bounded wait).</summary>
+		public Play DriveToFinish()
+		{
+			for( int i = 0; i < 300 && Active( "txtGameResult" ) == null; i++ ) Drive( 1 );
+			Assert.NotNull( Active( "txtGameResult" ) );
+			return this;
+		}
+
 		/// <summary>From the menu through level select and the loading screen into a race.</summary>
 		public Play Race( int level, int mode, int fairy = 0 )
 		{

@@ -74,9 +74,10 @@ namespace Game.Tests
 			using( LocalServer server = new LocalServer() )
 			{
 				File.WriteAllText( Path.Combine( server.Data, "settings.json" ), "{\"default\":{\"InterstitialFreq\":\"100\",\"InterstitialURL\":\"http://www.game-site.example/games\",\"InterstitialBase\":\"{base}/ads/\",\"InterstitialImages\":\"house1.png\"}}" );
+				File.WriteAllText( Path.Combine( server.Data, "players.json" ), "{}" );
 				using( Play play = new Play( "ControlPopupShown=int:1" ).Race( 0, 0 ) )
 				{
-					play.Drive( 70 ).Do( "tap GameOverMenu/PanelManager/PanelGameOverMenu/btnRestart", "wait 0.5" );
+					play.DriveToFinish().Do( "tap GameOverMenu/PanelManager/PanelGameOverMenu/btnRestart", "wait 0.5" );
 					Assert.NotNull( Play.Active( "btnAdvert" ) );
 					Assert.Null( Play.Active( "txtCountdown" ) );
 					play.Do( "tap btnAdvert", "wait 1.5" );
@@ -93,7 +94,7 @@ namespace Game.Tests
 			using( Play play = new Play( "ControlPopupShown=int:1", "GameInfo_NumHeartsCollected=int:10", "GameInfo_LastNumHeartsCollected=int:10" ).Race( 0, 0 ) )
 			{
 				AdColony.MakeAvailable( "YOUR_ADCOLONY_ZONE_ID_EXTRA", 25 );
-				play.Drive( 70 );
+				play.DriveToFinish();
 				int hearts = PlayerPrefs.GetInt( "GameInfo_NumHeartsCollected" );
 				play.Do( "tap GameOverMenu/PanelManager/PanelGameOverMenu/btnRestart", "wait 0.5" );
 				Assert.Equal( "Watch a video to earn 25 hearts?", Play.Text( "txtMessageReward" ) );
@@ -105,7 +106,7 @@ namespace Game.Tests
 				Assert.NotNull( Play.Active( "txtCountdown" ) );
 
 				Chartboost.MakeAvailable( CBLocation.Default );
-				play.Drive( 70 ).Do( "tap GameOverMenu/PanelManager/PanelGameOverMenu/btnExit", "wait 1" );
+				play.DriveToFinish().Do( "tap GameOverMenu/PanelManager/PanelGameOverMenu/btnExit", "wait 1" );
 				Assert.Equal( new[] { "Default" }, Chartboost.Shown.ToArray() );
 				Assert.Equal( "LoadingScreen", Application.loadedLevelName );
 			}

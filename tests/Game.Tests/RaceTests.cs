@@ -15,7 +15,7 @@ namespace Game.Tests
 			{
 				Assert.Equal( "3", Text( "txtCountdown" ) );
 				Assert.Null( Play.Active( "spellPadlock0" ) );
-				play.Drive( 70 );
+				play.DriveToFinish();
 				Assert.Equal( "Best time ever!", Play.Text( "txtGameResult" ) );
 				float lap = PlayerPrefs.GetFloat( "GameInfo_FastestLap_0_0" );
 				Assert.InRange( lap, 30f, 60f );
@@ -43,7 +43,7 @@ namespace Game.Tests
 			{
 				GamePlayer ai = System.Array.Find( Object.FindObjectsOfType<GamePlayer>(), p => p.IsAIControlled() );
 				Assert.NotNull( ai );
-				play.Drive( 180 );
+				play.DriveToFinish();
 				string result = Play.Text( "txtGameResult" );
 				Assert.Contains( result, new[] { "You won!", "You lost!" } );
 				Assert.Equal( 1, PlayerPrefs.GetInt( "Stat0_NumTritannusRacesFinished" ) );
@@ -58,7 +58,7 @@ namespace Game.Tests
 			using( Play play = new Play( "ControlPopupShown=int:1", "GameInfo_StarCount_0_0=int:1" ).Race( 0, 1 ) )
 			{
 				Assert.Equal( 1f, RenderSettings.fogDensity );
-				play.Drive( 70 );
+				play.DriveToFinish();
 				play.Do( "tap btnNext", "wait 1.5" );
 				Assert.Equal( 1, PlayerPrefs.GetInt( "GameInfo_RaceMode" ) );
 				Assert.Equal( 0, PlayerPrefs.GetInt( "GameInfo_TrackDirection" ) );
@@ -73,13 +73,14 @@ namespace Game.Tests
 			using( Play play = new Play( "ControlPopupShown=int:1", "GameInfo_FastestLap_0_0=float:10", "GameInfo_StarCount_0_0=int:3",
 				"Stat0_NumPracticeRacesFinished=int:4", "GameInfo_NumHeartsCollected=int:7" ).Race( 0, 0 ) )
 			{
-				play.Drive( 70 );
+				play.DriveToFinish();
 				Assert.Equal( "Your time", Play.Text( "txtGameResult" ) );
 				Assert.Equal( 10f, PlayerPrefs.GetFloat( "GameInfo_FastestLap_0_0" ) );
 				Assert.Equal( 3, PlayerPrefs.GetInt( "GameInfo_StarCount_0_0" ) );
 				Assert.Equal( 1, PlayerPrefs.GetInt( "ACHIEVE_IO_10" ) );
 				Assert.Equal( "\"PracticeStudent-1\"", PlayerPrefs.GetString( "GameInfo_AchievementsCollected" ) );
 				Assert.Equal( 7 + int.Parse( Text( "txtHearts" ).Split( '/' )[ 0 ] ), PlayerPrefs.GetInt( "GameInfo_NumHeartsCollected" ) );
+				play.Do( "wait 1" );
 				Assert.Equal( "Practice Student", Object.FindObjectOfType<GameManager>().txtAchievementDescription.text );
 			}
 		}
