@@ -52,6 +52,89 @@ namespace Pritelix.Platform.Toy
 		private Dictionary<String, PritelixToyElement> elements;
 
 		/// <summary>
+		/// Registers the ports of the config: the accelerometer and the button port, and for
+		/// ModelBFourHotspots four hotspot ports.
+		/// </summary>
+		protected PritelixToy (string alias, PritelixToyConfig config)
+		{
+			this.alias = alias;
+			_sampleRate = PritelixToyDefaultSampleRate;
+			ports = new Dictionary<String, PritelixToyPort> ();
+			elements = new Dictionary<String, PritelixToyElement> ();
+			AddPort (PritelixToyPort.DefaultAccelerometerPort);
+			AddPort (PritelixToyPort.DefaultButtonPort);
+			if (config == PritelixToyConfig.ModelBFourHotspots)
+			{
+				for (int i = 0; i < 4; i++)
+				{
+					AddPort (PritelixToyPort.NewHotspotPort ());
+				}
+			}
+		}
+
+		public AccelerometerDelegate accelerometerDelegate
+		{
+			get { return AccelerometerDelegateInvoker; }
+			set { AccelerometerDelegateInvoker = value; }
+		}
+
+		public GestureDelegate gestureDelegate
+		{
+			get { return GestureDelegateInvoker; }
+			set { GestureDelegateInvoker = value; }
+		}
+
+		public HotspotDelegate hotspotDelegate
+		{
+			get { return HotspotDelegateInvoker; }
+			set { HotspotDelegateInvoker = value; }
+		}
+
+		public ButtonDelegate buttonDelegate
+		{
+			get { return ButtonDelegateInvoker; }
+			set { ButtonDelegateInvoker = value; }
+		}
+
+		public virtual int sampleRate
+		{
+			get { return _sampleRate; }
+			set { _sampleRate = value; }
+		}
+
+		public virtual bool recognizeGestures
+		{
+			get { return _recognizeGestures; }
+			set { _recognizeGestures = value; }
+		}
+
+		/// <summary>
+		/// The toy's ports by alias.
+		/// </summary>
+		public IEnumerable<PritelixToyPort> Ports
+		{
+			get { return ports.Values; }
+		}
+
+		protected void AddPort (PritelixToyPort port)
+		{
+			ports[port.alias] = port;
+		}
+
+		/// <summary>
+		/// A tagged element that can attach to this toy's hotspots, found by its alias in hotspot
+		/// events.
+		/// </summary>
+		public virtual PritelixToyElement AddElement (string elementAlias, int tagValue)
+		{
+			PritelixToyElement element = new PritelixToyElement ();
+			element.alias = elementAlias;
+			element.tagValue = tagValue;
+			elements[elementAlias] = element;
+			return element;
+		}
+
+		/// <summary>
 		/// The alias must be present; an unknown alias throws KeyNotFoundException rather than
 		/// returning null.
 		/// </summary>

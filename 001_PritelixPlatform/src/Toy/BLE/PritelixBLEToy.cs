@@ -29,6 +29,63 @@ namespace Pritelix.Platform.Toy.BLE
 
 		private GameObject nativeBridge;
 
+		/// <summary>
+		/// Makes the bridge object that the native plugin sends its messages to, named
+		/// "PritelixBLEToy-" plus the alias, and creates the toy on the native side.
+		/// </summary>
+		public PritelixBLEToy (string alias, PritelixToyConfig config) : base (alias, config)
+		{
+			_toyTypeId = PritelixToyTypeIdAnyToy;
+			connectionState = PritelixBLEToyConnectionState.NotConnected;
+			nativeBridge = new GameObject (BridgeName (alias));
+			nativeController = nativeBridge.AddComponent<PritelixNativeController> ();
+			nativeController.bleToy = this;
+			nativeController.PritelixBLEToyCreate (alias, config);
+		}
+
+		public static string BridgeName (string alias)
+		{
+			return "PritelixBLEToy-" + alias;
+		}
+
+		public ConnectionStateDelegate connectionStateDelegate
+		{
+			get { return ConnectionStateDelegateInvoker; }
+			set { ConnectionStateDelegateInvoker = value; }
+		}
+
+		public override int sampleRate
+		{
+			set { nativeController.PritelixBLEToySetSampleRate (alias, value); base.sampleRate = value; }
+		}
+
+		public override bool recognizeGestures
+		{
+			set { nativeController.PritelixBLEToySetRecognizeGestures (alias, value); base.recognizeGestures = value; }
+		}
+
+		public int toyTypeId
+		{
+			get { return _toyTypeId; }
+			set { nativeController.PritelixBLEToySetToyTypeId (alias, value); _toyTypeId = value; }
+		}
+
+		public void Connect ()
+		{
+			nativeController.PritelixBLEToyConnect (alias);
+		}
+
+		public void Disconnect ()
+		{
+			nativeController.PritelixBLEToyDisconnect (alias);
+		}
+
+		public override PritelixToyElement AddElement (string elementAlias, int tagValue)
+		{
+			nativeController.PritelixBLEToyAddElement (alias, elementAlias, tagValue);
+			return base.AddElement (elementAlias, tagValue);
+		}
+
 		internal void HandleNativeAccelerometerUpdate (string accPortAlias,
 		                                               float x,
 		                                               float y,

@@ -41,5 +41,47 @@ namespace Pritelix.Platform.Toy.Port
 		/// A value of -1 means no hotspot port index has been assigned yet.
 		/// </summary>
 		private static int hotspotsPortIndex = -1;
+
+		internal PritelixToyPort (string alias, PritelixToyPortType type, int portIndex)
+		{
+			this.alias = alias;
+			this.type = type;
+			this.portIndex = portIndex;
+			this.notificationMode = PritelixToyNotificationMode.Default;
+		}
+
+		internal static PritelixToyPort DefaultAccelerometerPort
+		{
+			get
+			{
+				if (defaultAccelerometerPort == null)
+				{
+					defaultAccelerometerPort = new PritelixToyPort (DefaultAliasAccelerometer, PritelixToyPortType.Accelerometer, DefaultPortIndexAccelerometer);
+				}
+				return defaultAccelerometerPort;
+			}
+		}
+
+		internal static PritelixToyPort DefaultButtonPort
+		{
+			get
+			{
+				if (defaultButtonPort == null)
+				{
+					defaultButtonPort = new PritelixToyPort (DefaultAliasButton, PritelixToyPortType.Button, DefaultPortIndexButton);
+				}
+				return defaultButtonPort;
+			}
+		}
+
+		/// <summary>
+		/// Hotspot ports are numbered on from DefaultPortIndexHotspot, and each is aliased "Hotspot"
+		/// plus its index, for example "Hotspot0".
+		/// </summary>
+		internal static PritelixToyPort NewHotspotPort ()
+		{
+			hotspotsPortIndex = (hotspotsPortIndex < DefaultPortIndexHotspot) ? DefaultPortIndexHotspot : hotspotsPortIndex + 1;
+			return new PritelixToyPort (DefaultAliasHotspot + hotspotsPortIndex, PritelixToyPortType.Hotspot, hotspotsPortIndex);
+		}
 	}
 }
