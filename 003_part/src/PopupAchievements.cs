@@ -29,6 +29,7 @@ public class PopupAchievements : PopupMessagePanel
 	/* UnityMessages */
 	public override void Start()
 	{
+		base.Start();
 		// Only orange is applied here; the other colours are used by DelayedInit.
 		winxOrange = ColorExtensions.ColorFromRGB(winxOrange, 255, 203, 165, 255);
 		winxBlue = ColorExtensions.ColorFromRGB(winxBlue, 187, 233, 251, 255);
