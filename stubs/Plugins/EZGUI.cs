@@ -78,12 +78,9 @@ public class AutoSpriteControlBase : SpriteRoot, IUIObject
 	}
 	public bool controlIsEnabled { get { return isEnabled; } set { isEnabled = value; } }
 	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
-	public CONTROL_STATE controlState { get { return isEnabled ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED; } }
 	/// <summary>DISABLED makes the control inert; any other state enables it.</summary>
 	public void SetControlState( CONTROL_STATE s ) { isEnabled = s != CONTROL_STATE.DISABLED; }
 	public void SetInputDelegate( EZInputDelegate del ) { inputDelegate = del; }
-	public void AddInputDelegate( EZInputDelegate del ) { inputDelegate += del; }
-	public void SetValueChangedDelegate( EZValueChangedDelegate del ) { changeDelegate = del; }
 	public void AddValueChangedDelegate( EZValueChangedDelegate del ) { changeDelegate += del; }
 
 	/// <summary>A finger down and up on the control, as the host's tap command gives it.</summary>

@@ -8,9 +8,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Texture : Object { public int width, height; public FilterMode filterMode; public TextureWrapMode wrapMode; }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
+	public class Texture : Object { public int width, height; }
 	public class Texture2D : Texture
 	{
 		public byte[] data;
@@ -29,10 +27,9 @@ namespace UnityEngine
 		public Material( Shader shader ) { this.shader = shader; }
 		public Material() { }
 		public void SetTextureOffset( string property, Vector2 offset ) { offsets[ property ] = offset; if( property == "_MainTex" ) mainTextureOffset = offset; }
-		public Vector2 GetTextureOffset( string property ) { Vector2 v; offsets.TryGetValue( property, out v ); return v; }
 		public void SetColor( string property, Color c ) { color = c; }
 	}
-	public class Mesh : Object { public Vector3[] vertices = new Vector3[ 0 ]; public Bounds bounds; }
+	public class Mesh : Object { }
 	public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
 
 	public class Renderer : Component
@@ -40,30 +37,22 @@ namespace UnityEngine
 		Material shared;
 		Material[] all;
 		public bool enabled = true;
-		public bool castShadows, receiveShadows;
 		public Material sharedMaterial { get { return shared ?? ( shared = new Material() ); } set { shared = value; } }
 		public Material material { get { return sharedMaterial; } set { shared = value; } }
 		public Material[] materials { get { return all ?? ( all = new[] { sharedMaterial } ); } set { all = value; } }
-		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 		public Bounds bounds { get { return new Bounds( transform.position, transform.lossyScale ); } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
 	public class LineRenderer : Renderer
 	{
 		public Vector3[] positions = new Vector3[ 2 ];
-		public bool useWorldSpace = true;
 		public void SetVertexCount( int n ) { Array.Resize( ref positions, n ); }
 		public void SetPosition( int i, Vector3 p ) { positions[ i ] = p; }
-		public void SetWidth( float start, float end ) { }
-		public void SetColors( Color start, Color end ) { }
 	}
 	public class TrailRenderer : Renderer { public float time; }
 
 	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
 	public class Font : Object { }
 	public class TextMesh : Component
 	{
@@ -73,9 +62,6 @@ namespace UnityEngine
 		public int fontSize;
 		public FontStyle fontStyle;
 		public Font font;
-		public TextAnchor anchor;
-		public TextAlignment alignment;
-		public float lineSpacing = 1f;
 	}
 
 	public class AudioClip : Object { public float length = 1f; }
@@ -94,27 +80,20 @@ namespace UnityEngine
 		public void PlayOneShot( AudioClip c, float scale ) { LastOneShot = c; }
 		/// <summary>The last clip played with PlayOneShot.</summary>
 		public AudioClip LastOneShot;
-		public static void PlayClipAtPoint( AudioClip c, Vector3 p ) { }
 	}
 	public class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
 
-	public enum CameraClearFlags { Skybox, SolidColor, Depth, Nothing }
 	public class Camera : Behaviour
 	{
 		public static Camera main { get { GameObject go = GameObject.FindWithTag( "MainCamera" ); return go != null ? go.GetComponent<Camera>() : null; } }
 		public int cullingMask = -1;
 		public float[] layerCullDistances = new float[ 32 ];
 		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth, aspect = 4f / 3f;
-		public bool orthographic;
-		public Color backgroundColor;
-		public CameraClearFlags clearFlags;
-		public Rect rect = new Rect( 0, 0, 1, 1 );
 		public Vector3 WorldToScreenPoint( Vector3 p ) { Vector3 l = transform.InverseTransformPoint( p ); return new Vector3( Screen.width / 2 + l.x, Screen.height / 2 + l.y, l.z ); }
 		public Vector3 ScreenToWorldPoint( Vector3 p ) { return transform.TransformPoint( new Vector3( p.x - Screen.width / 2, p.y - Screen.height / 2, p.z ) ); }
-		public Ray ScreenPointToRay( Vector3 p ) { return new Ray( ScreenToWorldPoint( p ), transform.forward ); }
 	}
 	public enum LightType { Spot, Directional, Point }
-	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f, range = 10f; public LightType type; }
+	public class Light : Behaviour { public Color color = Color.white; public float range = 10f; public LightType type; }
 	public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 	/// <summary>A scene's render settings: each scene load starts from these defaults.</summary>
 	public static class RenderSettings
@@ -137,7 +116,6 @@ namespace UnityEngine
 		public static void DrawIcon( Vector3 center, string name ) { }
 		public static void DrawIcon( Vector3 center, string name, bool allowScaling ) { }
 		public static void DrawLine( Vector3 a, Vector3 b ) { }
-		public static void DrawWireSphere( Vector3 c, float r ) { }
 	}
 
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
@@ -148,7 +126,6 @@ namespace UnityEngine
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public string playing;
 		public WrapMode wrapMode;
-		public bool playAutomatically = true;
 		public AnimationState this[ string name ] { get { AnimationState s; if( !states.TryGetValue( name, out s ) ) states[ name ] = s = new AnimationState { name = name }; return s; } }
 		public bool Play() { return true; }
 		public bool Play( string name ) { playing = name; this[ name ].normalizedTime = 0; return true; }
@@ -156,7 +133,6 @@ namespace UnityEngine
 		public void CrossFade( string name ) { playing = name; }
 		public void CrossFade( string name, float fade ) { playing = name; }
 		public void Stop() { playing = null; }
-		public bool IsPlaying( string name ) { return playing == name; }
 		public bool isPlaying { get { return playing != null; } }
 		public IEnumerator GetEnumerator() { return states.Values.GetEnumerator(); }
 	}
@@ -168,7 +144,6 @@ namespace UnityEngine
 		bool playing = true;
 		public float duration = 1f, emissionRate = 10f, startSpeed = 1f, startSize = 1f, startLifetime = 1f;
 		public bool loop, enableEmission = true, playOnAwake = true;
-		public Color startColor = Color.white;
 		public bool isPlaying { get { return playing && ( loop || Time.time - startedAt < duration ); } }
 		public bool IsAlive() { return IsAlive( true ); }
 		public bool IsAlive( bool withChildren ) { return isPlaying; }
@@ -176,7 +151,6 @@ namespace UnityEngine
 		public void Play( bool withChildren ) { playing = true; startedAt = Time.time; }
 		public void Stop() { playing = false; }
 		public void Clear() { }
-		public void Emit( int count ) { }
 	}
 
 	[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -217,7 +191,6 @@ namespace UnityEngine
 			collisionFlags = CollisionFlags.None;
 			return collisionFlags;
 		}
-		public bool SimpleMove( Vector3 speed ) { Move( speed * Time.deltaTime ); return false; }
 	}
 	public class BoxCollider2D : Collider { public Vector2 size = Vector2.one; public override Vector3 Extents { get { return new Vector3( size.x / 2, size.y / 2, 0.5f ); } } }
 
@@ -233,7 +206,6 @@ namespace UnityEngine
 			velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force : mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force / mass * Time.fixedDeltaTime;
 		}
 		public void AddTorque( Vector3 torque ) { angularVelocity += torque / mass * Time.fixedDeltaTime; }
-		public void AddRelativeForce( Vector3 force ) { AddForce( transform.TransformDirection( force ) ); }
 		internal void Integrate()
 		{
 			if( isKinematic ) return;

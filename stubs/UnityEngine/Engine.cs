@@ -35,7 +35,6 @@ namespace UnityEngine
 		public static bool QuitRequested;
 
 		public static void RegisterScene( string name, Action builder ) { scenes[ name ] = builder; }
-		public static bool HasScene( string name ) { return scenes.ContainsKey( name ); }
 
 		/// <summary>Clears every object, scene and time counter: a fresh player.</summary>
 		public static void Reset()
@@ -174,7 +173,6 @@ namespace UnityEngine
 			try { builder(); }
 			finally { Building = false; }
 			Application.loadedLevelName = name;
-			Time.levelLoadTime = Time.time;
 			foreach( GameObject go in objects.GetRange( first, objects.Count - first ) )
 				if( !go.prefab && go.activeInHierarchy )
 					foreach( Component c in go.components.ToArray() )

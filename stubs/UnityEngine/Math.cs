@@ -61,7 +61,6 @@ namespace UnityEngine
 		public static float Distance( Vector3 a, Vector3 b ) { return ( a - b ).magnitude; }
 		public static Vector3 Lerp( Vector3 a, Vector3 b, float t ) { t = Mathf.Clamp01( t ); return a + ( b - a ) * t; }
 		public static Vector3 Scale( Vector3 a, Vector3 b ) { return new Vector3( a.x * b.x, a.y * b.y, a.z * b.z ); }
-		public static Vector3 Project( Vector3 v, Vector3 n ) { float d = Dot( n, n ); return d < 1e-10f ? zero : n * ( Dot( v, n ) / d ); }
 		public static float Angle( Vector3 a, Vector3 b ) { return Mathf.Acos( Mathf.Clamp( Dot( a.normalized, b.normalized ), -1, 1 ) ) * Mathf.Rad2Deg; }
 		public static Vector3 MoveTowards( Vector3 a, Vector3 b, float d ) { Vector3 v = b - a; float m = v.magnitude; return m <= d || m == 0 ? b : a + v / m * d; }
 		public static Vector3 Min( Vector3 a, Vector3 b ) { return new Vector3( Math.Min( a.x, b.x ), Math.Min( a.y, b.y ), Math.Min( a.z, b.z ) ); }
@@ -139,11 +138,6 @@ namespace UnityEngine
 			return new Quaternion( r.x / m, r.y / m, r.z / m, r.w / m );
 		}
 		public static Quaternion Lerp( Quaternion a, Quaternion b, float t ) { return Slerp( a, b, t ); }
-		public static Quaternion RotateTowards( Quaternion a, Quaternion b, float maxDegrees )
-		{
-			float angle = Angle( a, b );
-			return angle <= maxDegrees || angle == 0 ? b : Slerp( a, b, maxDegrees / angle );
-		}
 		public static Quaternion operator *( Quaternion a, Quaternion b )
 		{
 			return new Quaternion(
@@ -190,28 +184,15 @@ namespace UnityEngine
 		public static float Floor( float f ) { return (float)Math.Floor( f ); }
 		public static float Round( float f ) { return (float)Math.Round( f ); }
 		public static int FloorToInt( float f ) { return (int)Math.Floor( f ); }
-		public static int CeilToInt( float f ) { return (int)Math.Ceiling( f ); }
 		public static int RoundToInt( float f ) { return (int)Math.Round( f ); }
 		public static float Clamp( float v, float min, float max ) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp( int v, int min, int max ) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01( float v ) { return Clamp( v, 0f, 1f ); }
 		public static float Lerp( float a, float b, float t ) { return a + ( b - a ) * Clamp01( t ); }
-		public static float InverseLerp( float a, float b, float v ) { return a == b ? 0f : Clamp01( ( v - a ) / ( b - a ) ); }
 		public static float Repeat( float t, float length ) { return Clamp( t - Floor( t / length ) * length, 0f, length ); }
 		public static float MoveTowards( float a, float b, float d ) { return Math.Abs( b - a ) <= d ? b : a + Sign( b - a ) * d; }
-		public static float SmoothDamp( float current, float target, ref float velocity, float smoothTime )
-		{
-			float dt = Time.deltaTime;
-			if( smoothTime < 1e-4f || dt <= 0 ) return dt <= 0 ? current : target;
-			float omega = 2f / smoothTime, x = omega * dt;
-			float exp = 1f / ( 1f + x + 0.48f * x * x + 0.235f * x * x * x );
-			float change = current - target, temp = ( velocity + omega * change ) * dt;
-			velocity = ( velocity - omega * temp ) * exp;
-			return target + ( change + temp ) * exp;
-		}
 		public static float LerpAngle( float a, float b, float t ) { float d = Repeat( b - a, 360 ); if( d > 180 ) d -= 360; return a + d * Clamp01( t ); }
 		public static float DeltaAngle( float a, float b ) { float d = Repeat( b - a, 360 ); return d > 180 ? d - 360 : d; }
-		public static bool Approximately( float a, float b ) { return Math.Abs( a - b ) < 1e-6f * Math.Max( 1f, Math.Max( Math.Abs( a ), Math.Abs( b ) ) ); }
 	}
 
 	public struct Color
@@ -227,7 +208,6 @@ namespace UnityEngine
 		public static Color cyan { get { return new Color( 0, 1, 1, 1 ); } }
 		public static Color yellow { get { return new Color( 1, 0.92f, 0.016f, 1 ); } }
 		public static Color grey { get { return new Color( 0.5f, 0.5f, 0.5f, 1 ); } }
-		public static Color gray { get { return grey; } }
 		public static Color clear { get { return new Color( 0, 0, 0, 0 ); } }
 		public static Color Lerp( Color x, Color y, float t ) { t = Mathf.Clamp01( t ); return new Color( x.r + ( y.r - x.r ) * t, x.g + ( y.g - x.g ) * t, x.b + ( y.b - x.b ) * t, x.a + ( y.a - x.a ) * t ); }
 		public static Color operator *( Color c, float f ) { return new Color( c.r * f, c.g * f, c.b * f, c.a * f ); }
@@ -242,12 +222,9 @@ namespace UnityEngine
 	{
 		/// <summary>The host may seed it for repeatable runs.</summary>
 		public static System.Random Source = new System.Random();
-		public static void InitState( int seed ) { Source = new System.Random( seed ); }
 		public static int Range( int min, int max ) { return max <= min ? min : Source.Next( min, max ); }
 		public static float Range( float min, float max ) { return min + (float)Source.NextDouble() * ( max - min ); }
 		public static float value { get { return (float)Source.NextDouble(); } }
-		public static Vector3 insideUnitSphere { get { Vector3 v; do { v = new Vector3( Range( -1f, 1f ), Range( -1f, 1f ), Range( -1f, 1f ) ); } while( v.sqrMagnitude > 1 ); return v; } }
-		public static Vector2 insideUnitCircle { get { Vector2 v; do { v = new Vector2( Range( -1f, 1f ), Range( -1f, 1f ) ); } while( v.sqrMagnitude > 1 ); return v; } }
 	}
 
 	public struct Rect
@@ -275,6 +252,5 @@ namespace UnityEngine
 	{
 		public Vector3 origin, direction;
 		public Ray( Vector3 origin, Vector3 direction ) { this.origin = origin; this.direction = direction.normalized; }
-		public Vector3 GetPoint( float d ) { return origin + direction * d; }
 	}
 }

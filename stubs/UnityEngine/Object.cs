@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		static bool IsNull( Object o ) { return ReferenceEquals( o, null ) || o.destroyed; }
@@ -31,7 +30,6 @@ namespace UnityEngine
 		public static T Instantiate<T>( T original ) where T : Object { return (T)Cloner.Clone( original, null, null ); }
 		public static void Destroy( Object obj ) { Destroy( obj, 0f ); }
 		public static void Destroy( Object obj, float t ) { if( obj ) Engine.QueueDestroy( obj, t ); }
-		public static void DestroyImmediate( Object obj ) { if( obj ) Engine.DestroyNow( obj ); }
 		public static void DontDestroyOnLoad( Object target )
 		{
 			GameObject go = target as GameObject ?? ( target as Component )?.gameObject;
@@ -117,7 +115,6 @@ namespace UnityEngine
 		internal List<Coroutine> coroutines = new List<Coroutine>();
 		internal List<Engine.Invocation> invokes = new List<Engine.Invocation>();
 
-		public bool useGUILayout { get; set; }
 		public static void print( object message ) { Debug.Log( message ); }
 
 		public Coroutine StartCoroutine( IEnumerator routine )
@@ -139,10 +136,8 @@ namespace UnityEngine
 		public void StopCoroutine( string methodName ) { foreach( Coroutine c in coroutines ) if( c.methodName == methodName ) c.Stop(); }
 		public void StopCoroutine( IEnumerator routine ) { foreach( Coroutine c in coroutines ) if( c.Runs( routine ) ) c.Stop(); }
 		public void StopCoroutine( Coroutine routine ) { if( routine != null ) routine.Stop(); }
-		public void StopAllCoroutines() { foreach( Coroutine c in coroutines ) c.Stop(); }
 
 		public void Invoke( string methodName, float time ) { invokes.Add( new Engine.Invocation( methodName, Time.time + time, -1f ) ); }
-		public void InvokeRepeating( string methodName, float time, float repeatRate ) { invokes.Add( new Engine.Invocation( methodName, Time.time + time, repeatRate ) ); }
 		public void CancelInvoke() { invokes.Clear(); }
 		public void CancelInvoke( string methodName ) { invokes.RemoveAll( i => i.method == methodName ); }
 		public bool IsInvoking( string methodName ) { return invokes.Exists( i => i.method == methodName ); }
@@ -182,7 +177,6 @@ namespace UnityEngine
 			}
 		}
 		public bool active { get { return activeInHierarchy; } set { SetActive( value ); } }
-		public bool isStatic { get; set; }
 
 		public void SetActive( bool value )
 		{
@@ -274,7 +268,6 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject FindWithTag( string tag ) { GameObject[] all = FindGameObjectsWithTag( tag ); return all.Length > 0 ? all[ 0 ] : null; }
-		public static GameObject FindGameObjectWithTag( string tag ) { return FindWithTag( tag ); }
 		public static GameObject[] FindGameObjectsWithTag( string tag )
 		{
 			List<GameObject> l = new List<GameObject>();
@@ -293,7 +286,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
-		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler( value ); } }
 
 		public Transform parent { get { return parentT; } set { SetParent( value, true ); } }
 		public void SetParent( Transform p ) { SetParent( p, true ); }
@@ -311,8 +303,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild( int index ) { return children[ index ]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public bool IsChildOf( Transform p ) { for( Transform t = this; t != null; t = t.parentT ) if( t == p ) return true; return false; }
-		public void DetachChildren() { foreach( Transform c in children.ToArray() ) c.SetParent( null ); }
 
 		/// <summary>A child by name, or a path of names ("Rim/Stick"); inactive children included.</summary>
 		public Transform Find( string path )
@@ -370,12 +360,6 @@ namespace UnityEngine
 		{
 			if( space == Space.Self ) localRot = localRot * Quaternion.AngleAxis( angle, axis );
 			else rotation = Quaternion.AngleAxis( angle, axis ) * rotation;
-		}
-		public void RotateAround( Vector3 point, Vector3 axis, float angle )
-		{
-			Quaternion q = Quaternion.AngleAxis( angle, axis );
-			position = point + q * ( position - point );
-			rotation = q * rotation;
 		}
 		public void LookAt( Transform target ) { LookAt( target.position ); }
 		public void LookAt( Vector3 worldPosition ) { forward = worldPosition - position; }

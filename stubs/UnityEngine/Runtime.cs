@@ -13,16 +13,13 @@ namespace UnityEngine
 	{
 		static float scaledDelta, unscaledDelta;
 		internal static bool inFixedStep;
-		internal static float levelLoadTime;
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 		public static float maximumDeltaTime = 1f / 3f;
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : scaledDelta; } }
 		public static float unscaledDeltaTime { get { return unscaledDelta; } }
-		public static float smoothDeltaTime { get { return scaledDelta; } }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; private set; }
 
 		internal static void Advance( float dt )
@@ -33,7 +30,7 @@ namespace UnityEngine
 			realtimeSinceStartup += dt;
 			frameCount++;
 		}
-		internal static void Reset() { time = realtimeSinceStartup = scaledDelta = unscaledDelta = levelLoadTime = 0; frameCount = 0; timeScale = 1f; }
+		internal static void Reset() { time = realtimeSinceStartup = scaledDelta = unscaledDelta = 0; frameCount = 0; timeScale = 1f; }
 	}
 
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
@@ -99,45 +96,33 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 	}
 
 	/// <summary>Input as the host sets it: keys pressed this frame or held, mouse clicks, touches and tilt.</summary>
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> tapped = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		static readonly HashSet<int> mouseDown = new HashSet<int>(), mouseHeld = new HashSet<int>(), mouseUp = new HashSet<int>();
+		static readonly HashSet<KeyCode> tapped = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
+		static readonly HashSet<int> mouseDown = new HashSet<int>();
 		public static Vector3 acceleration = new Vector3( 0, 0, -1 );
-		public static Vector3 mousePosition;
 		public static Touch[] touches = new Touch[ 0 ];
 		public static DeviceOrientation deviceOrientation = DeviceOrientation.LandscapeLeft;
-		public static bool multiTouchEnabled;
 
 		public static bool GetKeyDown( KeyCode k ) { return down.Contains( k ); }
 		public static bool GetKey( KeyCode k ) { return held.Contains( k ); }
-		public static bool GetKeyUp( KeyCode k ) { return up.Contains( k ); }
 		public static bool GetMouseButtonDown( int b ) { return mouseDown.Contains( b ); }
-		public static bool GetMouseButton( int b ) { return mouseHeld.Contains( b ); }
-		public static bool GetMouseButtonUp( int b ) { return mouseUp.Contains( b ); }
-		public static int touchCount { get { return touches.Length; } }
-		public static Touch GetTouch( int i ) { return touches[ i ]; }
-		public static float GetAxis( string axis ) { return 0f; }
 
 		/// <summary>The host's side: press a key for this frame, hold it, or release it.</summary>
 		public static void PressKey( KeyCode k ) { down.Add( k ); held.Add( k ); tapped.Add( k ); }
-		public static void HoldKey( KeyCode k, bool on ) { if( on ) { if( held.Add( k ) ) down.Add( k ); } else if( held.Remove( k ) ) up.Add( k ); }
-		public static void Click( int button ) { mouseDown.Add( button ); mouseHeld.Add( button ); }
+		public static void HoldKey( KeyCode k, bool on ) { if( on ) { if( held.Add( k ) ) down.Add( k ); } else held.Remove( k ); }
+		public static void Click( int button ) { mouseDown.Add( button ); }
 
 		internal static void EndFrame()
 		{
-			up.Clear(); mouseUp.Clear();
-			foreach( KeyCode k in tapped ) { held.Remove( k ); up.Add( k ); }
-			foreach( int b in mouseDown ) { mouseHeld.Remove( b ); mouseUp.Add( b ); }
+			foreach( KeyCode k in tapped ) held.Remove( k );
 			tapped.Clear(); down.Clear(); mouseDown.Clear();
 		}
-		internal static void Reset() { tapped.Clear(); down.Clear(); held.Clear(); up.Clear(); mouseDown.Clear(); mouseHeld.Clear(); mouseUp.Clear(); touches = new Touch[ 0 ]; }
+		internal static void Reset() { tapped.Clear(); down.Clear(); held.Clear(); mouseDown.Clear(); touches = new Touch[ 0 ]; }
 	}
 
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
@@ -149,7 +134,6 @@ namespace UnityEngine
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 		public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
-		public static float dpi = 160f;
 	}
 
 	/// <summary>Prefs kept in a text file, a line a key: <c>name=int:3</c>, <c>name=float:1</c>,
@@ -210,7 +194,6 @@ namespace UnityEngine
 		internal static void Flush() { if( dirty ) Save(); }
 
 		public static bool HasKey( string key ) { return Values.ContainsKey( key ); }
-		public static void DeleteKey( string key ) { dirty |= Values.Remove( key ); }
 		public static void DeleteAll() { Values.Clear(); dirty = true; }
 		public static void SetInt( string key, int v ) { Values[ key ] = v; dirty = true; }
 		public static void SetFloat( string key, float v ) { Values[ key ] = v; dirty = true; }

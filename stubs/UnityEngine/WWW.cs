@@ -86,7 +86,6 @@ namespace UnityEngine
 
 		public void Dispose() { }
 		public static string EscapeURL( string s ) { return Uri.EscapeDataString( s ); }
-		public static string UnEscapeURL( string s ) { return Uri.UnescapeDataString( s ); }
 	}
 
 	public class WWWForm
