@@ -1,6 +1,7 @@
 // The host's typed commands, one a line: they set input, advance simulated time and print what
 // the game shows. See README for the list.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -101,25 +102,25 @@ namespace Host
 		static float F( string s ) { return float.Parse( s, CultureInfo.InvariantCulture ); }
 		static KeyCode Key( string s ) { return (KeyCode)Enum.Parse( typeof( KeyCode ), s, true ); }
 
-		/// <summary>The active object of that name or path ending ("Rim/Stick"), or null.</summary>
+		/// <summary>The active objects of that name or path ending ("Rim/Stick"), in creation order.</summary>
+		static List<GameObject> Named( string name )
+		{
+			return Engine.SceneObjects().FindAll( go => go.activeInHierarchy && ( go.name == name || Path( go.transform ).EndsWith( "/" + name ) ) );
+		}
+
+		/// <summary>The first active object of that name or path ending, or null.</summary>
 		public static GameObject Find( string name )
 		{
-			foreach( GameObject go in Engine.SceneObjects() )
-				if( go.activeInHierarchy && ( go.name == name || Path( go.transform ).EndsWith( "/" + name ) ) ) return go;
-			return null;
+			List<GameObject> named = Named( name );
+			return named.Count > 0 ? named[ 0 ] : null;
 		}
 
 		/// <summary>The active, shown control of that name or path ending ("Level1/btnItem"); the
 		/// last made, if several.</summary>
 		public static AutoSpriteControlBase Control( string name )
 		{
-			AutoSpriteControlBase found = null;
-			foreach( GameObject go in Engine.SceneObjects() )
-			{
-				AutoSpriteControlBase c = go.GetComponent<AutoSpriteControlBase>();
-				if( c != null && go.activeInHierarchy && !c.IsHidden() && ( go.name == name || Path( go.transform ).EndsWith( "/" + name ) ) ) found = c;
-			}
-			return found;
+			List<GameObject> named = Named( name ).FindAll( go => go.GetComponent<AutoSpriteControlBase>() != null && !go.GetComponent<AutoSpriteControlBase>().IsHidden() );
+			return named.Count > 0 ? named[ named.Count - 1 ].GetComponent<AutoSpriteControlBase>() : null;
 		}
 
 		/// <summary>The screen: the scene, then every active object that shows something.</summary>
