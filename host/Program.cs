@@ -1,6 +1,7 @@
 // The start: plays Unity's part. It loads the first scene ("Intro"), then reads typed commands
 // from standard input, one a line, and prints what happens. Options: --platform NAME (a
-// RuntimePlatform, default Android), --server URL (the game server's address), --prefs FILE.
+// RuntimePlatform, default Android), --server URL (the game server's address), --prefs FILE,
+// --seed N (a fixed seed for the game's random numbers, so a command file plays the same each time).
 using System;
 using UnityEngine;
 
@@ -18,6 +19,7 @@ namespace Host
 					case "--platform": Application.platform = (RuntimePlatform)Enum.Parse( typeof( RuntimePlatform ), args[ i + 1 ], true ); break;
 					case "--prefs": prefs = args[ i + 1 ]; break;
 					case "--server": Options.Server = args[ i + 1 ].TrimEnd( '/' ); break;
+					case "--seed": UnityEngine.Random.Source = new System.Random( int.Parse( args[ i + 1 ] ) ); break;
 					default: Console.Error.WriteLine( "unknown option " + args[ i ] ); return 2;
 				}
 			}
