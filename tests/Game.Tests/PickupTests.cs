@@ -84,6 +84,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheHeartMagnetPullsHeartsFromBesideTheTrackAndAShieldBlocksAHit()
+		{
+			using( Play play = new Play( "ControlPopupShown=int:1" ).Race( 0, 0 ) )
+			{
+				play.Drive( 6 );
+				GamePlayer boat = Boat( false );
+				HeartTrigger beside = GameObject.Find( "Heart60" ).GetComponent<HeartTrigger>();
+				beside.UpdatePosition( boat.transform.position + boat.transform.forward * 4f + boat.transform.right * 7f );
+				play.Drive( 0.5f );
+				Assert.True( beside.gameObject.activeSelf );
+				boat.TriggerSpellHeartMagnet();
+				beside.UpdatePosition( boat.transform.position + boat.transform.forward * 4f + boat.transform.right * 7f );
+				play.Drive( 0.5f );
+				Assert.False( beside.gameObject.activeSelf );
+
+				boat.TriggerSpellShield();
+				boat.TriggerHitBySpell();
+				Assert.Equal( 0, boat.GetNumTimesHitBySpell() );
+			}
+		}
+
+		[Fact]
 		public void TheBarrelButtonCleansTheFirstShellAheadAndCountsIt()
 		{
 			using( Play play = new Play( "ControlPopupShown=int:1" ).Race( 0, 0 ) )
