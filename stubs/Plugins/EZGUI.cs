@@ -34,14 +34,12 @@ public class SpriteRoot : MonoBehaviour
 	Color color = Color.white;
 	bool hidden;
 	public int CurrentAnim;
-	public string CurrentAnimName;
 	public Texture2D Texture;
 	public Color Color { get { return color; } set { color = value; } }
 	public virtual void SetColor( Color c ) { color = c; }
 	public void Hide( bool tf ) { hidden = tf; }
 	public bool IsHidden() { return hidden; }
-	public void PlayAnim( int index ) { CurrentAnim = index; CurrentAnimName = null; }
-	public void PlayAnim( string name ) { CurrentAnimName = name; }
+	public void PlayAnim( int index ) { CurrentAnim = index; }
 	public void SetTexture( Texture2D tex ) { Texture = tex; }
 }
 public class PackedSprite : SpriteRoot { }

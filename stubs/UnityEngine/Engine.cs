@@ -29,8 +29,6 @@ namespace UnityEngine
 		public static bool Building { get; private set; }
 		/// <summary>Log lines (Debug.Log and the stand-ins' own reports) go here.</summary>
 		public static Action<string> Log = Console.WriteLine;
-		/// <summary>Called after a scene has been built and woken.</summary>
-		public static Action<string> SceneLoaded;
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested;
 
@@ -178,7 +176,6 @@ namespace UnityEngine
 					foreach( Component c in go.components.ToArray() )
 						if( c is MonoBehaviour && !c.destroyed ) Wake( (MonoBehaviour)c );
 			Debug.Log( "Loaded scene " + name );
-			if( SceneLoaded != null ) SceneLoaded( name );
 		}
 
 		/// <summary>One frame of dt seconds, in Unity's order.</summary>
