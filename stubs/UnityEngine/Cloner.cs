@@ -49,7 +49,7 @@ namespace UnityEngine
 				}
 				go.components.Add( cc );
 				map[ c ] = cc;
-				if( mb != null ) Engine.behaviours_Add( mb );
+				if( mb != null ) Engine.AddCopy( mb );
 			}
 			foreach( Transform child in st.children ) CopyTree( child.gameObject, t, map );
 			return go;

@@ -56,7 +56,8 @@ namespace UnityEngine
 		public static List<GameObject> SceneObjects() { return objects.FindAll( go => !go.destroyed && !go.prefab ); }
 
 		internal static void Register( GameObject go ) { objects.Add( go ); }
-		internal static void behaviours_Add( MonoBehaviour mb ) { behaviours.Add( mb ); }
+		/// <summary>A copied script joins the loop; Instantiate wakes it once the whole copy is made.</summary>
+		internal static void AddCopy( MonoBehaviour mb ) { behaviours.Add( mb ); }
 		internal static void Added( MonoBehaviour mb )
 		{
 			behaviours.Add( mb );
@@ -98,8 +99,9 @@ namespace UnityEngine
 		}
 		internal static bool Has( object target, string name ) { return Find( target.GetType(), name ) != null; }
 
-		/// <summary>Calls a message by name, as Unity does; a coroutine-shaped message is started.</summary>
-		public static object Call( object target, string name, object arg = null )
+		/// <summary>Calls a message by name, as Unity does; a coroutine-shaped Start or On... message is
+		/// started, unless the caller starts it itself.</summary>
+		public static object Call( object target, string name, object arg = null, bool startCoroutine = true )
 		{
 			MethodInfo m = Find( target.GetType(), name );
 			if( m == null ) return null;
@@ -115,7 +117,7 @@ namespace UnityEngine
 				return null;
 			}
 			MonoBehaviour mb = target as MonoBehaviour;
-			if( result is IEnumerator && mb != null && ( name == "Start" || name.StartsWith( "On" ) ) )
+			if( startCoroutine && result is IEnumerator && mb != null && ( name == "Start" || name.StartsWith( "On" ) ) )
 				return mb.StartCoroutine( (IEnumerator)result );
 			return result;
 		}
@@ -123,7 +125,7 @@ namespace UnityEngine
 		/// <summary>A message to every active script, as Unity sends OnApplicationFocus and OnApplicationPause.</summary>
 		public static void SendToAll( string message, object arg )
 		{
-			foreach( MonoBehaviour mb in Live() ) if( mb.awoken && Has( mb, message ) ) Call( mb, message, arg );
+			foreach( MonoBehaviour mb in Live() ) if( mb.awoken ) Call( mb, message, arg );
 		}
 
 		internal static void QueueDestroy( Object obj, float t ) { destroyQueue.Add( new KeyValuePair<Object, float>( obj, Time.time + t ) ); }

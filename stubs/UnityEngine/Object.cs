@@ -127,7 +127,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine( string methodName ) { return StartCoroutine( methodName, null ); }
 		public Coroutine StartCoroutine( string methodName, object value )
 		{
-			IEnumerator routine = Engine.Call( this, methodName, value ) as IEnumerator;
+			IEnumerator routine = Engine.Call( this, methodName, value, false ) as IEnumerator;
 			if( routine == null ) return null;
 			Coroutine c = StartCoroutine( routine );
 			c.methodName = methodName;
