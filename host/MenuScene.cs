@@ -18,7 +18,7 @@ namespace Host
 			mmm.clipButtonClick = Build.Clip( "ButtonClick" );
 			mmm.levelsData = LevelsData( managers );
 			PopupManager popups = managers.AddComponent<PopupManager>();
-			managers.AddComponent<IAPManager>();
+			Build.Add<IAPManager>( "IAPManager" );
 			managers.AddComponent<WebServiceManager>().BaseURL = Options.Server;
 
 			GameObject menuCamera = Build.Obj( "CameraMenuPanels" );

@@ -59,10 +59,11 @@ namespace Host
 			gm.txtAchievementDescription = Build.Add<TextMesh>( "txtAchievementDescription", gm.sprAchievementBar );
 			foreach( string name in new[] { "txtCurrentLapTime", "txtCountdown", "txtHearts", "txtCharityHearts", "txtPollutionBarrels" } )
 				typeof( GameManager ).GetField( name ).SetValue( gm, Build.Add<SpriteText>( name, dpad ) );
-			foreach( string name in new[] { "sprLapTime", "sprPracticeTrackerLine", "sprGameTrackerLine", "sprGameTrackerTritannus" } )
+			foreach( string name in new[] { "sprLapTime", "sprPracticeTrackerLine", "sprGameTrackerLine" } )
 				typeof( GameManager ).GetField( name ).SetValue( gm, Build.Add<PackedSprite>( name, dpad ).gameObject );
 			gm.sprPracticeTrackerBloom = Build.Add<PackedSprite>( "sprPracticeTrackerBloom", gm.sprPracticeTrackerLine ).gameObject;
 			gm.sprGameTrackerBloom = Build.Add<PackedSprite>( "sprGameTrackerBloom", gm.sprGameTrackerLine ).gameObject;
+			gm.sprGameTrackerTritannus = Build.Add<PackedSprite>( "sprGameTrackerTritannus", gm.sprGameTrackerLine ).gameObject;
 			gm.sprGameTrackerSelkie = Build.Add<PackedSprite>( "sprGameTrackerSelkie", gm.sprGameTrackerLine );
 			Build.Button( "btnPause", dpad, gm, "OnPauseButtonPressed" );
 			GameObject thumbstick = Build.Obj( "Thumbstick", dpad );
@@ -100,7 +101,11 @@ namespace Host
 			player.m_RenderModelObject.AddComponent<Animation>();
 			player.m_RenderModelObject.AddComponent<MeshRenderer>();
 			player.m_pfbDirectSpell = Engine.Prefab( Build.Blanks( Build.Add<SpellBullet>( "SpellBullet" ) ).gameObject );
-			player.m_pfbDirectSpell.AddComponent<SphereCollider>().isTrigger = true;
+			// The bullet aims at its target's m_AIPerpDist across (up to 3.4) and m_AIHeight above the
+			// track (up to 6; the human's boat drives at 1.65): its trigger spans that spread.
+			SphereCollider bulletTrigger = player.m_pfbDirectSpell.AddComponent<SphereCollider>();
+			bulletTrigger.isTrigger = true;
+			bulletTrigger.radius = 4f;
 			foreach( string field in new[] { "m_ShieldFXObj", "m_SirenixFXObj", "m_BoostFXObj" } )
 			{
 				GameObject fx = new GameObject( field.Substring( 2 ) );

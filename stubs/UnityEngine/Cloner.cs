@@ -1,5 +1,6 @@
 // Stand-in for Unity's Instantiate: a deep copy of an object with its children and components,
-// where references inside the copy point at the copy, as in Unity.
+// where references inside the copy point at the copy, as in Unity, and a plain class object in a
+// field is copied too, so that a copy never shares one with its prefab.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -85,7 +86,7 @@ namespace UnityEngine
 				return copy;
 			}
 			if( value is Delegate ) return null;
-			if( type.IsSerializable && type.IsClass && !( value is string ) && !( value is Delegate ) && type.Assembly != typeof( object ).Assembly )
+			if( type.IsClass && !( value is string ) && !( value is Delegate ) && type.Assembly != typeof( object ).Assembly )
 			{
 				object copy = memberwiseClone.Invoke( value, null );
 				RemapFields( copy, map );

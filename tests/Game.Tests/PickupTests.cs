@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -27,7 +28,8 @@ namespace Game.Tests
 				Assert.True( hearts > 5 && charity > 0 );
 				Assert.Equal( hearts + 20 * charity, Count( "txtHearts" ) );
 				Assert.Equal( charity, Count( "txtCharityHearts" ) );
-				Assert.Equal( 4, GameObject.Find( "Shoals" ).transform.childCount );
+				// A shoal left behind goes at the end of a frame; the next frame brings a new one.
+				Assert.InRange( GameObject.Find( "Shoals" ).transform.childCount, 3, 4 );
 				Assert.Matches( "^[0-9]+ FPS$", Play.Active( "txtFPS" ).GetComponent<SpriteText>().Text );
 
 				play.Do( "tap btnPause", "tap btnRestart", "wait 1.5" );
@@ -84,9 +86,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheHeartMagnetPullsHeartsFromBesideTheTrackAndAShieldBlocksAHit()
+		public void TheHeartMagnetPullsHeartsFromBesideTheTrackTheAIsBulletHitsTheBoatAndAShieldBlocksAHit()
 		{
-			using( Play play = new Play( "ControlPopupShown=int:1" ).Race( 0, 0 ) )
+			using( Play play = new Play( "ControlPopupShown=int:1", "GameInfo_StarCount_0_1=int:1" ).Race( 0, 2 ) )
 			{
 				play.Drive( 6 );
 				GamePlayer boat = Boat( false );
@@ -99,9 +101,23 @@ namespace Game.Tests
 				play.Drive( 0.5f );
 				Assert.False( beside.gameObject.activeSelf );
 
+				Boat( true ).TriggerHomingSpellReverse();
+				List<SpellBullet> bullets = new List<SpellBullet>();
+				for( int i = 0; i < 24; i++ )
+				{
+					play.Drive( Commands.Frame );
+					bullets.AddRange( Object.FindObjectsOfType<SpellBullet>() );
+				}
+				Assert.NotEmpty( bullets );
+				play.Drive( 2.5f );
+				Assert.All( bullets, bullet => Assert.True( bullet == null ) );
+				Assert.True( boat.GetNumTimesHitBySpell() > 0 );
+
+				play.Drive( 3 );
+				int hits = boat.GetNumTimesHitBySpell();
 				boat.TriggerSpellShield();
 				boat.TriggerHitBySpell();
-				Assert.Equal( 0, boat.GetNumTimesHitBySpell() );
+				Assert.Equal( hits, boat.GetNumTimesHitBySpell() );
 			}
 		}
 

@@ -63,6 +63,7 @@ namespace Game.Tests
 				play.Drive( 4 ).Do( "key Escape" );
 				Assert.Equal( 0f, Time.timeScale );
 				Assert.NotNull( EtceteraAndroid.Shown );
+				Assert.Single( play.Output.ToString().Split( '\n' ), line => line.StartsWith( "[Alert]" ) );
 				play.Do( "alert Yes" );
 				Assert.True( Engine.QuitRequested );
 			}

@@ -15,6 +15,7 @@ namespace Game.Tests
 			{
 				Assert.Equal( "3", Text( "txtCountdown" ) );
 				Assert.Null( Play.Active( "spellPadlock0" ) );
+				Assert.Null( Play.Active( "sprGameTrackerTritannus" ) );
 				play.DriveToFinish();
 				Assert.Equal( "Best time ever!", Play.Text( "txtGameResult" ) );
 				float lap = PlayerPrefs.GetFloat( "GameInfo_FastestLap_0_0" );
@@ -28,6 +29,10 @@ namespace Game.Tests
 				play.Do( "tap GameOverMenu/PanelManager/PanelGameOverMenu/btnRestart", "wait 1.5" );
 				Assert.NotNull( Play.Active( "txtCountdown" ) );
 				Assert.Equal( "0", Text( "txtHearts" ).Split( '/' )[ 0 ] );
+				Assert.Equal( "0:00", Text( "txtCurrentLapTime" ) );
+				play.Drive( 8 );
+				Assert.Null( Play.Active( "txtGameResult" ) );
+				Assert.Equal( 1, PlayerPrefs.GetInt( "Stat0_NumPracticeRacesFinished" ) );
 				play.Do( "tap btnPause", "tap btnExit", "wait 1" );
 				Assert.Equal( "LoadingScreen", Application.loadedLevelName );
 				play.Do( "wait 2.5", "tap btnPlay", "wait 0.2" );
