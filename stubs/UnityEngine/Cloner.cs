@@ -86,7 +86,7 @@ namespace UnityEngine
 				return copy;
 			}
 			if( value is Delegate ) return null;
-			if( type.IsClass && !( value is string ) && !( value is Delegate ) && type.Assembly != typeof( object ).Assembly )
+			if( type.IsClass && type.Assembly != typeof( object ).Assembly )
 			{
 				object copy = memberwiseClone.Invoke( value, null );
 				RemapFields( copy, map );
