@@ -100,12 +100,8 @@ namespace Host
 			player.m_RenderModelObject = Build.Obj( "Model", car );
 			player.m_RenderModelObject.AddComponent<Animation>();
 			player.m_RenderModelObject.AddComponent<MeshRenderer>();
-			player.m_pfbDirectSpell = Engine.Prefab( Build.Blanks( Build.Add<SpellBullet>( "SpellBullet" ) ).gameObject );
-			// The bullet aims at its target's m_AIPerpDist across (up to 3.4) and m_AIHeight above the
-			// track (up to 6; the human's boat drives at 1.65): its trigger spans that spread.
-			SphereCollider bulletTrigger = player.m_pfbDirectSpell.AddComponent<SphereCollider>();
-			bulletTrigger.isTrigger = true;
-			bulletTrigger.radius = 4f;
+			player.m_pfbDirectSpell = Bullet( "SpellBullet" );
+			player.m_pfbDirectSpellAI = Bullet( "SpellBulletAI" );
 			foreach( string field in new[] { "m_ShieldFXObj", "m_SirenixFXObj", "m_BoostFXObj" } )
 			{
 				GameObject fx = new GameObject( field.Substring( 2 ) );
@@ -114,6 +110,18 @@ namespace Host
 			}
 			Build.Blanks( player, "m_DebugObj" );
 			return Engine.Prefab( car );
+		}
+
+		/// <summary>A spell bullet prefab. The bullet aims at its target's m_AIPerpDist across (up to
+		/// 3.4) and m_AIHeight above the track (up to 6; the human's boat drives at 1.65): its trigger
+		/// spans that spread.</summary>
+		static GameObject Bullet( string name )
+		{
+			GameObject bullet = Engine.Prefab( Build.Blanks( Build.Add<SpellBullet>( name ) ).gameObject );
+			SphereCollider trigger = bullet.AddComponent<SphereCollider>();
+			trigger.isTrigger = true;
+			trigger.radius = 4f;
+			return bullet;
 		}
 
 		/// <summary>The human and AI spawn points two spline points before the start line, facing it

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AndroidFlipAndQuit : MonoBehaviour
 {
-	void Start()
+	void OnEnable()
 	{
 		// listen to all the events so we can log them
 		EtceteraAndroidManager.alertButtonClickedEvent += alertButtonClickedEvent;

@@ -16,7 +16,7 @@ public class FSMTemplate : MonoBehaviour
     {
         get
         {
-            if (currentState == stateInit)
+            if (currentState == stateIdle)
             {
                 return true;
             }

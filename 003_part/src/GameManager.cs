@@ -1067,6 +1067,7 @@ public class GameManager : MonoBehaviour {
     
     // Make sure we aren't calling on non-owned or non-valid or non-active spells
     if (gameSpell.bActive) return;
+    if (!gameSpell.bValid) return;
     // A running or spent spell cannot start again until UpdateSpells refills the slot.
     if (gameSpell.NumUsesLeft <= 0) return;
     
@@ -1881,7 +1882,7 @@ public class GameManager : MonoBehaviour {
         // while the AI stays in this band.
         if (Random.Range(0.0f, RandomWhim * 5.9f) < 0.5f) {
           // StartSpellByType then looks in the human's spell slots; the shield only starts if a
-          // slot holds AUTO_SHIELD idle with a use left.
+          // valid slot holds AUTO_SHIELD idle with a use left.
           AIPlayer.Player.TriggerHomingSpellReverse();
           
           // Also use some defense against spells

@@ -1761,7 +1761,7 @@ public class GamePlayer : MonoBehaviour
 	 */
 	private void InstantiateBullet(float homingTime, bool atAI)
 	{
-		GameObject Spell = Instantiate (m_pfbDirectSpell, transform.position, transform.rotation) as GameObject;
+		GameObject Spell = Instantiate (atAI ? m_pfbDirectSpell : m_pfbDirectSpellAI, transform.position, transform.rotation) as GameObject;
 		SpellBullet Bullet = Spell.GetComponent(typeof(SpellBullet)) as SpellBullet;
 		// SetReverse is passed the opposite of atAI, so only spells aimed at the player are
 		// reversed.

@@ -77,7 +77,7 @@ public class InterstitialAdManager : MonoBehaviour
     {
         // True while any of these is up: the standard ad panel, an AdColony video, the reward
         // popup or a Chartboost impression.
-        get { return AdvertObject.activeInHierarchy || m_videoPlaying || m_PopupRewardMessage.activeInHierarchy || Chartboost.isImpressionVisible(); }
+        get { return AdvertObject.activeInHierarchy || m_videoPlaying || (m_PopupRewardMessage && m_PopupRewardMessage.activeInHierarchy) || Chartboost.isImpressionVisible(); }
     }
 
     // Use this for initialization

@@ -139,7 +139,7 @@ public class levelinfo
 			int[] arrayTemp = new int[MaxLevels];
 			for(int i=0; i<MaxLevels; i++)
 			{
-				arrayTemp[i] = -1;
+				arrayTemp[i] = i < LevelInfo_Complete.Length ? LevelInfo_Complete[i] : -1;
 			}
 			PlayerPrefsX.SetIntArray("LevelInfo_Complete", arrayTemp);
 			LevelInfo_Complete = PlayerPrefsX.GetIntArray("LevelInfo_Complete", 0, MaxLevels);

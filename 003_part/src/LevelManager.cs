@@ -369,12 +369,14 @@ public class LevelManager : MonoBehaviour {
 		// reads a TextAsset from Resources.
 		if(Application.isEditor || Application.platform == RuntimePlatform.WindowsPlayer || bIsLocalLevel )
 		{
-			StreamReader CurFile = new StreamReader(Filename);
-			string InputText = CurFile.ReadToEnd();
-			
-			ParseXML( InputText, bStoreUserPalObjects );
-			
-			CurFile.Close();
+			using( StreamReader CurFile = new StreamReader(Filename) )
+			{
+				string InputText = CurFile.ReadToEnd();
+				
+				ParseXML( InputText, bStoreUserPalObjects );
+				
+				CurFile.Close();
+			}
 		}
 		else
 		{

@@ -88,8 +88,8 @@ public class LevelObject
 
 	public void SetMaterialIndex( int Index )
 	{
-		// Clamps to the template's material count; when there are none the index ends at 0, yet
-		// Materials[0] is still indexed below.
+		// Clamps to the template's material count; when there are none the index ends at 0 and no
+		// material is set.
 		int NumMaterials = GetNumMaterials();
 		m_MaterialIndex = Index;
 
@@ -104,7 +104,7 @@ public class LevelObject
 		}
 	
 		LevelObjectTypeTemplate Template = GetObjectStoreTemplate();
-		if( Template != null )
+		if( Template != null && NumMaterials > 0 )
 		{
 			// Requires CreateObject to have run first, since m_GameObject is used without a null
 			// check.

@@ -86,6 +86,7 @@ public class PollutionTrigger : MonoBehaviour
     		{
     			bInBobMode = true;
     			Position.y = BobPositionY;
+    			transform.position = Position;
     		}
     	}
     	else

@@ -55,7 +55,7 @@ public class PopupCharityHearts : PopupMessagePanel
 	
 	void OnPlayGaltelorClubEvent()
 	{
-		string strCharityURL = "www.fairygame.example";
+		string strCharityURL = "http://www.fairygame.example";
 		Application.OpenURL(strCharityURL);	
 	}
 }

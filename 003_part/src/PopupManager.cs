@@ -114,6 +114,7 @@ public class PopupManager : MonoBehaviour
 
 		currentGuiState = eGuiState.NORMAL;
 		isPopupPanelActive = true;
+		popupMsgOkPanel.OnShowPanelEvent( target, message01, message02, string.Empty );
 	}
 
 	/// <summary>

@@ -44,6 +44,14 @@ public class TextureFromWebService : MonoBehaviour
         StartCoroutine(ChangeTexture());
     }
     
+    /// <summary>
+    /// Deactivation stops the download in flight; OnEnable starts a new one.
+    /// </summary>
+    void OnDisable()
+    {
+        busy = false;
+    }
+    
     // collect a texture from the web service for standard Ads, as required
     IEnumerator ChangeTexture()
     {
@@ -62,16 +70,17 @@ public class TextureFromWebService : MonoBehaviour
         if (string.IsNullOrEmpty(chosenURL))
             yield break;
         
-        // A leading '*' marks an image with no link: "*a.png" loads "a.png" and sets UseLink to
-        // false.
+        // A leading '*' marks an image with no link: "*a.png" loads "a.png" and, once it is shown,
+        // sets UseLink to false.
+        bool link;
         if (chosenURL[0] == '*')
         {
             chosenURL = chosenURL.Substring(1);
-            useLink = false;
+            link = false;
         }
         else
         {
-            useLink = true;
+            link = true;
         }
         
         // Joined as-is, so the base setting must end with its own separator.
@@ -85,15 +94,17 @@ public class TextureFromWebService : MonoBehaviour
         
         Debug.Log("Got texture " + textureURL);
 
-        // On failure ready keeps its earlier value and the previous texture stays.
+        // On failure ready and UseLink keep their earlier values and the previous texture stays.
         if (string.IsNullOrEmpty(www.error) && www.textureNonReadable != null)
         {
             TexturableObject.renderer.material.mainTexture = www.textureNonReadable;
 
             ready = true;
+            useLink = link;
         }
         else Dbug.log("Error: {0}, texture:{1}", www.error, www.textureNonReadable != null);
         
+        www.Dispose();
         busy = false;
     }
 }

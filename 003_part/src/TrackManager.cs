@@ -381,7 +381,7 @@ public partial class TrackManager : MonoBehaviour {
                 r = 0.0f;
             }
             else if(r>1.0f) {
-                bWasClamped = false;
+                bWasClamped = true;
                 r = 1.0f;
             }
         }

@@ -81,9 +81,8 @@ public class WebServiceHandler : MonoBehaviour
 	public int GetSettingInt( string name, int defaultValue = 0 )
 	{
 		string value = Get<string>( name, string.Empty );
-		int parse = defaultValue;
-		int.TryParse( value, out parse );
-		return parse;
+		int parse;
+		return int.TryParse( value, out parse ) ? parse : defaultValue;
 	}
 	
 	public IRequest RedeemCoupon( string coupon )

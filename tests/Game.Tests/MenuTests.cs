@@ -22,7 +22,10 @@ namespace Game.Tests
 				play.Do( "tap LevelSelectPanel/btnBack", "wait 0.2", "tap btnShop", "wait 0.2" );
 				Assert.NotNull( Play.Active( "ShopPanel" ) );
 				Assert.Contains( "SHOP_ENTERED", FlurryAnalytics.Events );
-				play.Do( "tap ShopPanel/btnBack", "wait 0.2", "tap btnCoupons", "wait 0.2" );
+				play.Do( "tap ShopPanel/btnBack", "wait 0.2" );
+				PopupManager.instance.ShowMessagesOk( null, "One", "Two" );
+				Assert.Equal( "Two", Play.Text( "MessageOk/lblMessage02" ) );
+				play.Do( "tap MessageOk/btnOK", "tap btnCoupons", "wait 0.2" );
 				Assert.NotNull( Play.Active( "CouponCodes" ) );
 			}
 		}

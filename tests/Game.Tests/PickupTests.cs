@@ -109,6 +109,7 @@ namespace Game.Tests
 					bullets.AddRange( Object.FindObjectsOfType<SpellBullet>() );
 				}
 				Assert.NotEmpty( bullets );
+				Assert.All( bullets, bullet => Assert.StartsWith( "SpellBulletAI", bullet.name ) );
 				play.Drive( 2.5f );
 				Assert.All( bullets, bullet => Assert.True( bullet == null ) );
 				Assert.True( boat.GetNumTimesHitBySpell() > 0 );
@@ -154,11 +155,11 @@ namespace Game.Tests
 		[Fact]
 		public void SpellsAreDealtFromTheInventoryCastOnATapAndChargedWhenTheyEnd()
 		{
-			using( Play play = new Play( "ControlPopupShown=int:1", "GameInfo_StarCount_0_1=int:1", "Inventory_ENCHANTED_BOLT=int:2", "Inventory_HEART_MAGNET=int:1" ).Race( 0, 2 ) )
+			using( Play play = new Play( "ControlPopupShown=int:1", "GameInfo_StarCount_0_1=int:1", "Inventory_ENCHANTED_BOLT=int:2", "Inventory_AUTO_SHIELD=int:1" ).Race( 0, 2 ) )
 			{
 				play.Do( "wait 0.5" );
 				Assert.NotNull( Play.Active( "spellENCHANTED_BOLT" ) );
-				Assert.NotNull( Play.Active( "spellHEART_MAGNET" ) );
+				UIButton shield = Play.Active( "spellAUTO_SHIELD" ).GetComponent<UIButton>();
 				Assert.NotNull( Play.Active( "spellPadlock2" ) );
 				Assert.Null( Play.Active( "spellSPEED_BURST" ) );
 				play.Drive( 8 );
@@ -169,6 +170,12 @@ namespace Game.Tests
 				Assert.Equal( 1, PlayerPrefs.GetInt( "Inventory_ENCHANTED_BOLT" ) );
 				Assert.Contains( "SPELL_USED_ENCHANTED_BOLT", FlurryAnalytics.Events );
 				Assert.True( Play.Active( "spellENCHANTED_BOLT" ).GetComponent<UIButton>().controlIsEnabled );
+
+				// The shield's slot, spent with nothing to refill it, is not started again by the AI's call.
+				play.Do( "tap spellAUTO_SHIELD" ).Drive( 9 );
+				Assert.Null( Play.Active( "spellAUTO_SHIELD" ) );
+				GameManager.instance.StartSpellByType( eShoppingItemSpells.AUTO_SHIELD );
+				Assert.True( shield.controlIsEnabled );
 			}
 		}
 	}

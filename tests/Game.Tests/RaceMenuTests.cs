@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using ChartboostSDK;
 using Host;
 using UnityEngine;
@@ -78,6 +79,15 @@ namespace Game.Tests
 				File.WriteAllText( Path.Combine( server.Data, "players.json" ), "{}" );
 				using( Play play = new Play( "ControlPopupShown=int:1" ).Race( 0, 0 ) )
 				{
+					// A download stopped by deactivation starts again on the next activation.
+					GameObject ads = InterstitialAdManager.instance.gameObject;
+					Material image = ads.GetComponent<TextureFromWebService>().TexturableObject.renderer.material;
+					image.mainTexture = null;
+					ads.SetActive( false ); ads.SetActive( true ); ads.SetActive( false ); ads.SetActive( true );
+					play.Do( "wait 0.5" );
+					Assert.NotNull( image.mainTexture );
+					// A scene without the reward popup still shows and closes the house ad.
+					typeof( InterstitialAdManager ).GetField( "m_PopupRewardMessage", BindingFlags.NonPublic | BindingFlags.Instance ).SetValue( InterstitialAdManager.instance, null );
 					play.DriveToFinish().Do( "tap GameOverMenu/PanelManager/PanelGameOverMenu/btnRestart", "wait 0.5" );
 					Assert.NotNull( Play.Active( "btnAdvert" ) );
 					Assert.Null( Play.Active( "txtCountdown" ) );

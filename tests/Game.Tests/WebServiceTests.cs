@@ -87,6 +87,7 @@ namespace Game.Tests
 				Assert.Equal( server.Server.BaseUrl + "/ads/", WebServiceHandler.instance.GetSettingString( "InterstitialBase" ) );
 				Assert.True( WebServiceHandler.instance.GetSettingBool( "statsEnabled" ) );
 				Assert.Equal( "x", WebServiceHandler.instance.GetSettingString( "NoSuchSetting", "x" ) );
+				Assert.Equal( 7, WebServiceHandler.instance.GetSettingInt( "NoSuchSetting", 7 ) );
 				Assert.True( WebServiceHandler.instance.HasWFS );
 				Assert.Single( play.Output.ToString().Split( '\n' ), l => l.StartsWith( "Got settings" ) );
 			}
