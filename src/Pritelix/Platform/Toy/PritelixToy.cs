@@ -40,10 +40,10 @@ namespace Pritelix.Platform.Toy
 		                                     PritelixToyButtonState buttonState);
 
 		public const int PritelixToyDefaultSampleRate = 100;
-		private AccelerometerDelegate AccelerometerDelegateInvoker;
-		private GestureDelegate GestureDelegateInvoker;
-		private HotspotDelegate HotspotDelegateInvoker;
-		private ButtonDelegate ButtonDelegateInvoker;
+		private AccelerometerDelegate _accelerometerDelegate;
+		private GestureDelegate _gestureDelegate;
+		private HotspotDelegate _hotspotDelegate;
+		private ButtonDelegate _buttonDelegate;
 
 		public string @alias;
 		private int _sampleRate;
@@ -74,26 +74,26 @@ namespace Pritelix.Platform.Toy
 
 		public AccelerometerDelegate accelerometerDelegate
 		{
-			get { return AccelerometerDelegateInvoker; }
-			set { AccelerometerDelegateInvoker = value; }
+			get { return _accelerometerDelegate; }
+			set { _accelerometerDelegate = value; }
 		}
 
 		public GestureDelegate gestureDelegate
 		{
-			get { return GestureDelegateInvoker; }
-			set { GestureDelegateInvoker = value; }
+			get { return _gestureDelegate; }
+			set { _gestureDelegate = value; }
 		}
 
 		public HotspotDelegate hotspotDelegate
 		{
-			get { return HotspotDelegateInvoker; }
-			set { HotspotDelegateInvoker = value; }
+			get { return _hotspotDelegate; }
+			set { _hotspotDelegate = value; }
 		}
 
 		public ButtonDelegate buttonDelegate
 		{
-			get { return ButtonDelegateInvoker; }
-			set { ButtonDelegateInvoker = value; }
+			get { return _buttonDelegate; }
+			set { _buttonDelegate = value; }
 		}
 
 		public virtual int sampleRate
@@ -157,18 +157,18 @@ namespace Pritelix.Platform.Toy
 		                                                      float z,
 		                                                      int timestamp)
 		{
-			if (AccelerometerDelegateInvoker != null)
+			if (_accelerometerDelegate != null)
 			{
-				AccelerometerDelegateInvoker.Invoke (this, accPort, x, y, z, timestamp);
+				_accelerometerDelegate.Invoke (this, accPort, x, y, z, timestamp);
 			}
 		}
 
 		protected void NotifyDelegateWithGestureRecognition (PritelixToyPort accPort,
 		                                                     PritelixToyGestureType type)
 		{
-			if (GestureDelegateInvoker != null)
+			if (_gestureDelegate != null)
 			{
-				GestureDelegateInvoker.Invoke (this, accPort, type);
+				_gestureDelegate.Invoke (this, accPort, type);
 			}
 		}
 
@@ -176,9 +176,9 @@ namespace Pritelix.Platform.Toy
 		                                                PritelixToyHotspotUpdateType type,
 		                                                PritelixToyElement element)
 		{
-			if (HotspotDelegateInvoker != null)
+			if (_hotspotDelegate != null)
 			{
-				HotspotDelegateInvoker.Invoke (this, hotspotPort, type, element);
+				_hotspotDelegate.Invoke (this, hotspotPort, type, element);
 			}
 		}
 	}

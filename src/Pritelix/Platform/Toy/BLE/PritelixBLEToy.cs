@@ -22,7 +22,7 @@ namespace Pritelix.Platform.Toy.BLE
 		public const int PritelixToyTypeIdAnyToy = 0;
 		private int _toyTypeId;
 		public PritelixBLEToyConnectionState connectionState;
-		private ConnectionStateDelegate ConnectionStateDelegateInvoker;
+		private ConnectionStateDelegate _connectionStateDelegate;
 
 		// Native properties
 		PritelixNativeController nativeController;
@@ -50,8 +50,8 @@ namespace Pritelix.Platform.Toy.BLE
 
 		public ConnectionStateDelegate connectionStateDelegate
 		{
-			get { return ConnectionStateDelegateInvoker; }
-			set { ConnectionStateDelegateInvoker = value; }
+			get { return _connectionStateDelegate; }
+			set { _connectionStateDelegate = value; }
 		}
 
 		public override int sampleRate
@@ -134,9 +134,9 @@ namespace Pritelix.Platform.Toy.BLE
 		/// </summary>
 		protected void NotifyDelegateWithConnectionStateUpdate (PritelixBLEToyConnectionState connectionState)
 		{
-			if (ConnectionStateDelegateInvoker != null)
+			if (_connectionStateDelegate != null)
 			{
-				ConnectionStateDelegateInvoker.Invoke (this, connectionState);
+				_connectionStateDelegate.Invoke (this, connectionState);
 			}
 		}
 	}
