@@ -11,12 +11,11 @@ public static class DistimoAppLinkBinding
 			return;
 		}
 		_sdk = new AndroidJavaClass("com.distimo.sdk.DistimoSDK");
-		AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
 		// onCreate is queued to the activity's UI thread, so Init returns before it runs.
-		androidJavaObject.Call("runOnUiThread", new object[] { new AndroidJavaRunnable(delegate
+		activity.Call("runOnUiThread", new object[] { new AndroidJavaRunnable(delegate
 		{
-			_sdk.CallStatic("onCreate", new object[] { androidJavaObject, SDK_key });
+			_sdk.CallStatic("onCreate", new object[] { activity, SDK_key });
 		}) });
 	}
 }

@@ -23,30 +23,29 @@ public class LangSwitch : MonoBehaviour
 
 	public void Localise()
 	{
-		bool flag = false;
+		bool matched = false;
 		string languageCode = TextManager.GetLanguageCode();
 		// Stays null when nothing matches and no default is set.
 		ChosenObject = null;
-		LangOption[] variants = Variants;
-		foreach (LangOption langOption in variants)
+		foreach (LangOption langOption in Variants)
 		{
-			if ((bool)langOption.Variant)
+			if (langOption.Variant)
 			{
-				bool flag2 = langOption.LanguageCode == languageCode;
-				langOption.Variant.SetActive(flag2);
-				if (flag2)
+				bool isMatch = langOption.LanguageCode == languageCode;
+				langOption.Variant.SetActive(isMatch);
+				if (isMatch)
 				{
 					// If several options share the code, all are shown and the last one becomes
 					// ChosenObject.
 					ChosenObject = langOption.Variant;
-					flag = true;
+					matched = true;
 				}
 			}
 		}
-		if ((bool)DefaultObject)
+		if (DefaultObject)
 		{
-			DefaultObject.SetActive(!flag);
-			if (!flag)
+			DefaultObject.SetActive(!matched);
+			if (!matched)
 			{
 				ChosenObject = DefaultObject;
 			}
