@@ -279,7 +279,7 @@ public class InterstitialAdManager : MonoBehaviour
     	TextureFromWebService tWFSObj;
     		
         // Looked up on this object, not on AdvertObject.
-        tWFSObj = base.gameObject.GetComponent<TextureFromWebService>();
+        tWFSObj = gameObject.GetComponent<TextureFromWebService>();
         if (tWFSObj != null)
         {
             // Only a component that is present but not yet loaded blocks the ad. A missing
@@ -319,7 +319,7 @@ public class InterstitialAdManager : MonoBehaviour
     {
         TextureFromWebService tWFSObj;
 
-        tWFSObj = base.gameObject.GetComponent<TextureFromWebService>();
+        tWFSObj = gameObject.GetComponent<TextureFromWebService>();
         if ((tWFSObj != null) && (tWFSObj.UseLink)) // texture from standard web ad is a texture from an external server with a link
         {
             string strURL = WebServiceHandler.instance.GetSettingString("InterstitialURL", "http://www.game-site.example/games");

@@ -64,9 +64,6 @@ public class PopupCouponCodes : PopupMessagePanel
 		txtfieldEnterCode.SetFocusDelegate(FocusDelegate);
 	}
 	
-	static Dictionary<string, int> cv = null;
-	static Dictionary<string, int> cw = null;
-	
     void Update()
     {
 		// Check for responses

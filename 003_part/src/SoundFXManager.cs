@@ -103,7 +103,7 @@ public class SoundFXManager : MonoBehaviour
     	if (PlayerPrefs.GetInt("SoundOn") > 0)
     	{
 	        // Values past the end of the array are logged and skipped.
-	        if ((int)sfx >= (int)pfbSounds.Length)
+	        if ((int)sfx >= pfbSounds.Length)
 			{
 	        	Dbug.log("Sound index {0} out of range", sfx);
 	        	return;

@@ -178,7 +178,7 @@ public class SpellBullet : MonoBehaviour
 			}
 			
 			// The direction is normalised, then vertical moves at 90 and horizontal at 50 units/s.
-			Vector3 BulletVel = new Vector3(point.x - (float) m_TrackObject.X, height - transform.position.y, point.y - (float)m_TrackObject.Y);
+			Vector3 BulletVel = new Vector3(point.x - m_TrackObject.X, height - transform.position.y, point.y - m_TrackObject.Y);
 			BulletVel.Normalize();
 			
 			Vector3 BulletPos = transform.position;
