@@ -1071,13 +1071,13 @@ public class GameManager : MonoBehaviour {
     // A running or spent spell cannot start again until UpdateSpells refills the slot.
     if (gameSpell.NumUsesLeft <= 0) return;
     
-    string Func = string.Empty;
+    string SpellMethod = string.Empty;
     float Timer = 0;
     SoundFXManager.eSoundFX SoundFX = SoundFXManager.eSoundFX.FX_NO_SOUND;
     
     switch(gameSpell.Type) {
     case eShoppingItemSpells.SPEED_BURST:
-      Func = "TriggerSpellSpeedBurst";
+      SpellMethod = "TriggerSpellSpeedBurst";
       Timer = 3;
       spellsUsedThisGame |= (1 << 0);
       
@@ -1085,29 +1085,29 @@ public class GameManager : MonoBehaviour {
       SoundFX = SoundFXManager.eSoundFX.FX_SPEEDBURST;
       break;
     case eShoppingItemSpells.HEART_MAGNET:
-      Func = "TriggerSpellHeartMagnet";
+      SpellMethod = "TriggerSpellHeartMagnet";
       Timer = 20;
       spellsUsedThisGame |= (1 << 1);
       SoundFX = SoundFXManager.eSoundFX.FX_HEARTMAGNET;
       break;
     case eShoppingItemSpells.MAGICAL_STRIKE:
-      Func = "TriggerSpellDirectSpell";
+      SpellMethod = "TriggerSpellDirectSpell";
       Timer = 3;
       spellsUsedThisGame |= (1 << 2);
       break;
     case eShoppingItemSpells.ENCHANTED_BOLT:
-      Func = "TriggerSpellHomingSpell";
+      SpellMethod = "TriggerSpellHomingSpell";
       Timer = 3;
       spellsUsedThisGame |= (1 << 3);
       break;
     case eShoppingItemSpells.ENERGY_SHIELD:
-      Func = "TriggerSpellShield";
+      SpellMethod = "TriggerSpellShield";
       Timer = 6;
       spellsUsedThisGame |= (1 << 4);
       SoundFX = SoundFXManager.eSoundFX.FX_SHIELD;
       break;
     case eShoppingItemSpells.AUTO_SHIELD:
-      Func = "TriggerSpellAutoShield";
+      SpellMethod = "TriggerSpellAutoShield";
       Timer = 8;
       // Shares bit 4 with ENERGY_SHIELD, so either shield counts toward the all-spells mask of
       // bits 0 to 5.
@@ -1115,7 +1115,7 @@ public class GameManager : MonoBehaviour {
       SoundFX = SoundFXManager.eSoundFX.FX_SHIELD;
       break;
     case eShoppingItemSpells.SIRENIX_POWER:
-      Func = "TriggerSpellPowerOfSirenix";
+      SpellMethod = "TriggerSpellPowerOfSirenix";
       Timer = 12;
       spellsUsedThisGame |= (1 << 5);
       SoundFX = SoundFXManager.eSoundFX.FX_POWEROFSIRENIX;
@@ -1142,9 +1142,9 @@ public class GameManager : MonoBehaviour {
         try {
            // The trigger method is found by name at runtime. Renaming a TriggerSpell method breaks
            // only here, and the failure goes to the log instead of throwing.
-           Player.GetType().InvokeMember(Func, BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod, null, Player, null);
+           Player.GetType().InvokeMember(SpellMethod, BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod, null, Player, null);
         } catch {
-          Debug.Log("Error: Failed to find member script " + Func);
+          Debug.Log("Error: Failed to find member script " + SpellMethod);
         }
       }
     }
@@ -1417,13 +1417,13 @@ public class GameManager : MonoBehaviour {
     gameCars.Sort(delegate (GameCar p1, GameCar p2) { return p2.LapPositionFloat.CompareTo(p1.LapPositionFloat); });
 
     // Update in order
-    int cc = 1;
+    int racePosition = 1;
     // gameCars is sorted above by LapPositionFloat, highest first, so position 1 is the leader.
     // List.Sort is not stable, so cars with equal progress can swap.
     foreach (GameCar GameCar in gameCars) {
       GamePlayer Player = GameCar.Player;
-      Player.SetPosition( cc );
-      cc++;
+      Player.SetPosition( racePosition );
+      racePosition++;
     }
 
     // Adjust AI rubber banding
@@ -2011,20 +2011,20 @@ public class GameManager : MonoBehaviour {
     currentSpells.Clear();
     int numSlots = GetNumSpellSlots();
     for (int i = 0; i < numSlots; i++) {
-      GameSpell cc = new GameSpell();
+      GameSpell spell = new GameSpell();
       
       eShoppingItemSpells thisOne = eShoppingItemSpells.NULL;
       bool bFound = GetNextAvailableSpell(ref thisOne);
 
-      cc.bValid = bFound;
+      spell.bValid = bFound;
       if (bFound) {
-        cc.Type = thisOne;
+        spell.Type = thisOne;
       }
-      cc.bActive = false;
-      cc.Timer = 0;
+      spell.bActive = false;
+      spell.Timer = 0;
       // Each slot allows one cast; UpdateSpells refills it when the timer ends.
-      cc.NumUsesLeft = 1;
-      currentSpells.Add(cc);
+      spell.NumUsesLeft = 1;
+      currentSpells.Add(spell);
     }
     
     UpdateSpellRenderIcons(true, numSlots);
@@ -2143,35 +2143,35 @@ public class GameManager : MonoBehaviour {
   void UpdateSpells() {
 
     // Update timer on spell durations
-    foreach (GameSpell cc in currentSpells) {
+    foreach (GameSpell spell in currentSpells) {
       // Timers run only in the playing state, so they stop while paused and in other phases.
-      if (cc.bActive && cc.bValid) {
-        cc.Timer -= Time.deltaTime;
+      if (spell.bActive && spell.bValid) {
+        spell.Timer -= Time.deltaTime;
         
         // Spell has run out
-        if (cc.Timer <= 0) { // SPELL GONE
+        if (spell.Timer <= 0) { // SPELL GONE
           // Re-enabled here after StartSpell disabled it.
-          UIButton itemButton = (UIButton)spellObjects[(int)cc.Type].GetComponent(typeof(UIButton));
+          UIButton itemButton = (UIButton)spellObjects[(int)spell.Type].GetComponent(typeof(UIButton));
           itemButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
           
           // Cleared before the search so GetNextAvailableSpell does not count this slot's own type
           // as taken; the spent type can come back if the inventory still holds one. The inventory
           // is charged here, when the timer runs out, not when the spell is cast.
-          cc.bValid = false;
+          spell.bValid = false;
           // Spell used up!  Decrement user Inventory by one...
-          DecrementInventorySpell(cc.Type);
+          DecrementInventorySpell(spell.Type);
         
           // And get a new random one instead
           eShoppingItemSpells thisOne = eShoppingItemSpells.NULL;
           bool bFound = GetNextAvailableSpell(ref thisOne);
     
-          cc.bValid = bFound;
+          spell.bValid = bFound;
           if (bFound) {
-            cc.Type = thisOne;
+            spell.Type = thisOne;
           }
-          cc.bActive = false;
-          cc.Timer = 0;
-          cc.NumUsesLeft = 1;
+          spell.bActive = false;
+          spell.Timer = 0;
+          spell.NumUsesLeft = 1;
           
           // Passing false leaves button control states alone, so spells still running in other
           // slots stay DISABLED.

@@ -741,9 +741,9 @@ public class GamePlayer : MonoBehaviour
 		StartAnim(eAnimType.AT_IDLE, false, 0.0f);
 		
 		// Turn off collision with all Camera_Collision tagged objects:
-		GameObject[] InvisAmule = GameObject.FindGameObjectsWithTag("CameraCollision");
+		GameObject[] CameraCollisionObjects = GameObject.FindGameObjectsWithTag("CameraCollision");
 		// The boat's own collider is skipped, and it is never told to ignore itself.
-		foreach (GameObject CamRay in InvisAmule) {
+		foreach (GameObject CamRay in CameraCollisionObjects) {
 			if ( CamRay.GetComponent("Collider") && CamRay != gameObject )
 				Physics.IgnoreCollision(collider, CamRay.collider);
 		}
@@ -1513,9 +1513,9 @@ public class GamePlayer : MonoBehaviour
 			// The finger index is recorded only on the tick where the barrel goes from not pressed
 			// to pressed. Only lifting that same finger releases it, so a second finger cannot
 			// re-fire the barrel while the first is held.
-			bool savedLocalVar = bBarrelPressed;
+			bool wasBarrelPressed = bBarrelPressed;
 			ButtonDown(GetGUICameraMousePos(playarea.instance.GetMouseXY())); // this sets the bBarrelPressed = true whenever the shoot button is toched. This information is needed for below logic.
-			if( !savedLocalVar && bBarrelPressed) BarrelPressedTapIndex = 0;
+			if( !wasBarrelPressed && bBarrelPressed) BarrelPressedTapIndex = 0;
 		}
 		else
 		{
@@ -1524,9 +1524,9 @@ public class GamePlayer : MonoBehaviour
 
 		if ( playarea.instance.GetMouseDown2Status())
 		{
-			bool savedLocalVar = bBarrelPressed;
+			bool wasBarrelPressed = bBarrelPressed;
 			ButtonDown(GetGUICameraMousePos(playarea.instance.GetMouseXY2()));
-			if( !savedLocalVar && bBarrelPressed) BarrelPressedTapIndex = 1;
+			if( !wasBarrelPressed && bBarrelPressed) BarrelPressedTapIndex = 1;
 		}
 		else
 		{
@@ -1959,9 +1959,7 @@ public class GamePlayer : MonoBehaviour
 				float SqDistance = HeartDistance.sqrMagnitude;
 				if (SqDistance < SqColRadius)
 				{
-					Vector3 Delta = Heart.position - transform.position;
-					float Distance = Delta.magnitude;
-					float NotNecessarilyTheDistance = Distance;
+					float Distance = HeartDistance.magnitude;
 					
 					HeartTrigger Link = Heart.gameObject.GetComponent(typeof(HeartTrigger)) as HeartTrigger;
 					
@@ -1982,7 +1980,7 @@ public class GamePlayer : MonoBehaviour
 					Link.UpdatePosition( NewPos );
 					
 					// collect the heart once it is close enough
-					if (NotNecessarilyTheDistance < 0.15f)		
+					if (Distance < 0.15f)		
 						Link.HeartCollected(this, transform);
 				}
 			}

@@ -21,7 +21,7 @@ public class LoadingScreen : MonoBehaviour
 	float PreviousLoadingTime;
 
 	public bool testMode = false;
-	int bober = 0;
+	int testMsgIndex = 0;
 
 	// Use this for initialization
 	void Start () 
@@ -125,13 +125,13 @@ public class LoadingScreen : MonoBehaviour
 		{
 			if(Input.GetKeyDown(KeyCode.W))
 			{
-				bober++;
-				if(bober > 9)
+				testMsgIndex++;
+				if(testMsgIndex > 9)
 				{
-					bober = 0;
+					testMsgIndex = 0;
 				}
 			}
-			SetMsgBoxText(bober);
+			SetMsgBoxText(testMsgIndex);
 		}
 
 		if(testMode)

@@ -74,7 +74,7 @@ public class PopupAchievements : PopupMessagePanel
 		// Each jewel owns three achievements numbered from 1, e.g. jewel 2 gives 7, 8 and 9.
 		int achievementNumber = (jewel * 3) + 1;
 		string preFix = string.Empty, key = string.Empty;
-		int goldie = 0;
+		int completeCount = 0;
 		// titles and descs must each hold at least three entries.
 		string[] titles = MainMenuManager.instance.GetLevelAchievementNames(track, jewel);
 		string[] descs = MainMenuManager.instance.GetLevelAchievementDescriptions(track, jewel);
@@ -111,14 +111,14 @@ public class PopupAchievements : PopupMessagePanel
 			if (PlayerPrefs.GetInt(key) > 0)
 			{
 				achievementBars[i].TickActivated = true;
-				goldie++;
+				completeCount++;
 			}
 			else
 			{
 				achievementBars[i].TickActivated = false;
 			}
 		}
-		txtJewelCounter.text = goldie + "/3";
+		txtJewelCounter.text = completeCount + "/3";
 		sprJewel.gameObject.SetActive(true);
 		sprJewel.PlayAnim(jewel);
 

@@ -281,24 +281,24 @@ public class ShopPanel : EMS_Panel
 			// NULL shows the category list itself, ordered packs, fairies, levels, spells.
 			case eShoppingCategory.NULL:	// Shop Categories
 				item = (UIListItemContainer) scrollList.CreateItem(pfbCategoryItem);
-				ShopCategory scListItemO = item.GetComponent<ShopCategory>();
-				scListItemO.SetItem(eShoppingCategory.PACKS);
+				ShopCategory shopCategory = item.GetComponent<ShopCategory>();
+				shopCategory.SetItem(eShoppingCategory.PACKS);
 				
 				item = (UIListItemContainer) scrollList.CreateItem(pfbCategoryItem);
-				scListItemO = item.GetComponent<ShopCategory>();
-				scListItemO.SetItem(eShoppingCategory.FAIRIES);
+				shopCategory = item.GetComponent<ShopCategory>();
+				shopCategory.SetItem(eShoppingCategory.FAIRIES);
 				
 				item = (UIListItemContainer) scrollList.CreateItem(pfbCategoryItem);
-				scListItemO = item.GetComponent<ShopCategory>();
-				scListItemO.SetItem(eShoppingCategory.LEVELS);
+				shopCategory = item.GetComponent<ShopCategory>();
+				shopCategory.SetItem(eShoppingCategory.LEVELS);
 				
 				item = (UIListItemContainer) scrollList.CreateItem(pfbCategoryItem);
-				scListItemO = item.GetComponent<ShopCategory>();
-				scListItemO.SetItem(eShoppingCategory.SPELLS);				
+				shopCategory = item.GetComponent<ShopCategory>();
+				shopCategory.SetItem(eShoppingCategory.SPELLS);				
 				break;
 								
 			case eShoppingCategory.SPELLS:	// Spells
-				ShopSpell shopListItemS = null;
+				ShopSpell shopSpell = null;
 				if (shopItems.Count > 0)
 				{
 					// Fixed display order given as indexes into the item list, so it needs at
@@ -308,8 +308,8 @@ public class ShopPanel : EMS_Panel
 					for (int i = 0; i < spellOrder.Length; i++)
 					{
 						item = (UIListItemContainer) scrollList.CreateItem(pfbShopSpell);
-						shopListItemS = item.GetComponent<ShopSpell>();
-						shopListItemS.SetItem(i, shopItems[spellOrder[i]], false);
+						shopSpell = item.GetComponent<ShopSpell>();
+						shopSpell.SetItem(i, shopItems[spellOrder[i]], false);
 					}
 				}
 				break;

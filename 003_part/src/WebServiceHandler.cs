@@ -92,8 +92,8 @@ public class WebServiceHandler : MonoBehaviour
 	
 	public bool CouponUsedBefore( string coupon )
 	{
-		string k = PlayerPrefs.GetString( "CouponCodes", string.Empty ).ToUpper();
-		string[] parts = k.Split( new char[]{','} );
+		string usedCodes = PlayerPrefs.GetString( "CouponCodes", string.Empty ).ToUpper();
+		string[] parts = usedCodes.Split( new char[]{','} );
 		foreach ( string used in parts )
 		{
 			if ( used == coupon.ToUpper() )
@@ -111,13 +111,13 @@ public class WebServiceHandler : MonoBehaviour
 			return;
 		}
 		
-		string k = PlayerPrefs.GetString( "CouponCodes", string.Empty ).ToUpper();
-		if ( k != string.Empty )
+		string usedCodes = PlayerPrefs.GetString( "CouponCodes", string.Empty ).ToUpper();
+		if ( usedCodes != string.Empty )
 		{
-			k += ",";
+			usedCodes += ",";
 		}
-		k += coupon.ToUpper();
-		PlayerPrefs.SetString( "CouponCodes", k );
+		usedCodes += coupon.ToUpper();
+		PlayerPrefs.SetString( "CouponCodes", usedCodes );
 		PlayerPrefs.Save();
 	}
 
