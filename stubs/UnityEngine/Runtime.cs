@@ -1,6 +1,6 @@
 // Stand-in for Unity's runtime services: Time, Application (scenes, platform, URLs, quit),
 // Input (set by the host), Screen, PlayerPrefs (kept in a file), Resources (read from
-// 003_part/Resources), Debug and SystemInfo.
+// the project's Resources folder), Debug and SystemInfo.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -221,7 +221,7 @@ namespace UnityEngine
 		static string FindFolder( string from )
 		{
 			for( DirectoryInfo d = new DirectoryInfo( from ); d != null; d = d.Parent )
-				if( Directory.Exists( Path.Combine( d.FullName, "003_part", "Resources" ) ) ) return Path.Combine( d.FullName, "003_part", "Resources" );
+				if( Directory.Exists( Path.Combine( d.FullName, "Resources" ) ) ) return Path.Combine( d.FullName, "Resources" );
 			return null;
 		}
 		public static Object Load( string path )
