@@ -18,6 +18,8 @@ namespace Game.Tests
 		public Play( params string[] prefs )
 		{
 			File.WriteAllLines( PrefsFile, prefs );
+			// A fixed seed, as the host's --seed gives: each test plays the same every run.
+			UnityEngine.Random.Source = new System.Random( 1 );
 			Engine.Log = line => Output.WriteLine( line );
 			Commands = new Commands( Output );
 			Commands.Start( PrefsFile );
